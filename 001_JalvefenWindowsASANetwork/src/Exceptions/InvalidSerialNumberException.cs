@@ -1,0 +1,12 @@
+using System;
+
+namespace Jalvefen.Windows.ASANetwork.Exceptions
+{
+    internal class InvalidSerialNumberException : Exception
+    {
+        /// <summary>
+        /// The invalid value is included in the message to help with diagnosis.
+        /// </summary>
+        public InvalidSerialNumberException(string invalidSeriaNumber) : base($"Serial number '{invalidSeriaNumber}' is not valid!") { }
+    }
+}

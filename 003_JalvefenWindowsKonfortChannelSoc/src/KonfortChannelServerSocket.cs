@@ -1,0 +1,233 @@
+using Jalvefen.Windows.Konfort.Contracts;
+using Jalvefen.Windows.Konfort.Contracts.Enums;
+using Jalvefen.Windows.Konfort.Contracts.Interfaces;
+using Jalvefen.Windows.Konfort.Contracts.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Jalvefen.Windows.Konfort.ChannelSocket {
+    /// <summary>
+    /// Per-connection receive state; message is cleared after each read, while rawData collects
+    /// update-file blocks across reads.
+    /// </summary>
+    public class StateObject {
+        public const int BufferSize = 512;
+        public byte[] buffer = new byte[BufferSize];
+        public List<byte> message = new List<byte>();
+        public List<byte> rawData = new List<byte>();
+    }
+
+    public class KonfortChannelServerSocket : KonfortChannelClient {
+
+        IPEndPoint m_localEndPoint;
+        Socket m_socListener;
+        Socket m_handler;
+        private IKonfortSerializer m_Serializer;
+
+        public KonfortChannelServerSocket(in int a_Port, in IKonfortSerializer a_Serializer) {
+            m_Serializer = a_Serializer;
+            // This socket is replaced a few lines below by one that uses the family of the address
+            // found.
+            m_socListener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            // Binds to the last IPv4 address of the host; with no IPv4 address ipAddress stays
+            // null and the IPEndPoint constructor throws.
+            var ipHostInfo = Dns.GetHostEntry(Dns.GetHostName());
+            IPAddress ipAddress = null;
+            for (int i = 0; i < ipHostInfo.AddressList.Length; ++i) {
+                if (ipHostInfo.AddressList[i].AddressFamily == AddressFamily.InterNetwork) {
+                    ipAddress = ipHostInfo.AddressList[i];
+                }
+            }
+            m_localEndPoint = new IPEndPoint(ipAddress, a_Port);
+            m_socListener = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+        }
+
+
+        public override void Connect() {
+            try {
+                m_socListener.Bind(m_localEndPoint);
+                m_socListener.Listen(100);
+
+                StartAccepting();
+            }
+            catch (Exception e) {
+                Console.WriteLine(e.ToString());
+                OnChannelErrorConnection(this, e.Message);
+            }
+        }
+
+        private void StartAccepting() {
+            try {
+                m_socListener.BeginAccept(new AsyncCallback(AcceptCallback), m_socListener);
+            }
+            catch (Exception e) {
+                Console.WriteLine(e.ToString());
+                OnChannelErrorConnection(this, e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Only one client is served at a time: a new accept closes the previous handler before
+        /// taking its place.
+        /// </summary>
+        private void AcceptCallback(IAsyncResult ar) {
+            if (m_handler != null) {
+                // Release the socket.  
+                m_handler.Close();
+                m_handler.Dispose();
+            }
+
+            Socket listener = (Socket)ar.AsyncState;
+            m_handler = listener.EndAccept(ar);
+            StateObject state = new StateObject();
+
+            OnChannelConnected(this);
+
+            // Accepting starts again only after the receive loop has begun, so the listener keeps
+            // waiting for the next client.
+            m_handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
+            StartAccepting();
+        }
+
+        public void ReadCallback(IAsyncResult ar) {
+            StateObject state = (StateObject)ar.AsyncState;
+
+            int bytesRead = 0;
+            try {
+                bytesRead = m_handler.EndReceive(ar);
+            }
+            catch {
+                // EndReceive fails when the handler has been closed, e.g. replaced by a new
+                // connection, and that ends this receive loop without an event.
+                return;
+            }
+            var lastBytes = new List<byte>();
+            if (bytesRead > 0) {
+                state.message.AddRange(ChannelUtils.GetSub(state.buffer, bytesRead));
+                try {
+                    // A command is expected to arrive whole in a single read of up to 512 bytes,
+                    // since message is cleared after each read.
+                    var response = m_Serializer.deserialize(state.message, ref m_IdConn, ref lastBytes);
+                    if (response == null) {
+                        OnChannelErrorConnection(this, "Deserializzation failed: cannont deserialize");
+                        return;
+                    }
+
+                    else {
+                        if (response.AbstractCommand == KCUpdateFile.ABSTRACTCOMMAND) {
+                            var updateFileCommand = (response as KCUpdateFile);
+                            // if current packet is not a full block it is the last one
+                            if (lastBytes.Count < ChannelUtils.MAXBLOCKSIZE) {
+                                // add last bytes read
+                                if (lastBytes.Count > 0) {
+                                    state.rawData.AddRange(lastBytes);
+                                }
+                                // create update file (local)
+                                var updateFile = new UpdateOrderListFile();
+                                updateFile.Deserialize(state.rawData.ToArray());
+                                updateFileCommand.FileUpdate = updateFile;
+                                state.rawData.Clear();
+                                OnReplyReceived(this, updateFileCommand, updateFileCommand.AbstractCommand);
+                            }
+                            else {
+                                // first packet of update file; must restart update file
+                                if (updateFileCommand.BlockID == 0) {
+                                    state.rawData.Clear();
+                                }
+                                state.rawData.AddRange(lastBytes);
+                                // Each full block is still raised so the caller can send the
+                                // acknowledgement the client waits for.
+                                OnReplyReceived(this, response, response.AbstractCommand);
+                            }
+                        }
+                        else {
+                            // clear lastbytes
+                            state.rawData.Clear();
+                            OnReplyReceived(this, response, response.AbstractCommand);
+                        }
+                    }
+
+                }
+                catch (Exception ex) {
+                    OnChannelErrorConnection(this, "Deserializzation failed: " + ex.Message);
+                }
+
+            }
+            state.message.Clear();
+            if(m_handler.Connected) {
+                try {
+                    m_handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
+                }
+                catch {
+                    OnChannelErrorConnection(this, "Disconnected");
+                }
+            }
+            else {
+                OnChannelErrorConnection(this, "Disconnected");
+            }
+        }
+
+        public override void Disconnect() {
+            if ((m_handler != null) && m_handler.Connected) {
+                // Release the socket.  
+                m_handler.Shutdown(SocketShutdown.Both);
+            }
+            if (m_socListener.Connected) {
+                // Release the socket.  
+                m_socListener.Shutdown(SocketShutdown.Both);
+                OnChannelDisConnected(this);
+            }
+        }
+
+        private void SendCore(KonfortCommand aCommand, List<byte> rawData) {
+            if (rawData != null) {
+                var byteData = m_Serializer.serialize(aCommand, m_IdConn, rawData).ToArray();
+                m_handler.Send(byteData, 0, byteData.Length, 0);
+            }
+            else {
+                var byteData = m_Serializer.serialize(aCommand, m_IdConn).ToArray();
+                m_handler.Send(byteData, 0, byteData.Length, 0);
+            }
+        }
+
+        /// <summary>
+        /// The connection ID from the connection reply is kept so every later frame is serialized
+        /// with it.
+        /// </summary>
+        public override void SendCommand(KonfortCommand aCommand) {
+            if (aCommand.AbstractCommand == ReplyKCConnection.ABSTRACTCOMMAND) {
+                m_IdConn = ((ReplyKCConnection)aCommand).IDConn;
+            }
+            // in risposta all'ort pulling passa qua (inviare i file)
+            if (aCommand.AbstractCommand == ReplyKCRappFileDownload.ABSTRACTCOMMAND)
+            {
+                var rtrRappFileDwnLoad = aCommand as ReplyKCRappFileDownload;
+                // The whole file is serialized again for each block request, and the block is
+                // picked by the BlockID the client asked for.
+                var blocks = ChannelUtils.SplitList(new List<byte>(((aCommand as ReplyKCRappFileDownload).File.Serialize())), ChannelUtils.MAXBLOCKSIZE).ToList();
+                if (blocks.Last().Count == ChannelUtils.MAXBLOCKSIZE)
+                {
+                    blocks.Add(new List<byte>());
+                }
+
+                // A BlockID past the last block gets a reply with result 1, with no data.
+                if (rtrRappFileDwnLoad.BlockID >= blocks.Count)
+                {
+                    SendCore(new ReplyKCRappFileDownload(1, null, rtrRappFileDwnLoad.FileID), null);
+                    return;
+                }
+
+                var rtrRtrRappFileDwnLoad = new ReplyKCRappFileDownload(0, null, rtrRappFileDwnLoad.FileID);
+                rtrRtrRappFileDwnLoad.BlockID = rtrRappFileDwnLoad.BlockID;
+                SendCore(rtrRtrRappFileDwnLoad, blocks[(int)rtrRtrRappFileDwnLoad.BlockID]);
+                return;
+            }
+
+
+            SendCore(aCommand, null);
+        }
+    }
+}

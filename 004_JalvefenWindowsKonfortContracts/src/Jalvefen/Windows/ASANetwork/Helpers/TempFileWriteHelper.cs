@@ -1,0 +1,25 @@
+using System.IO;
+
+namespace Jalvefen.Windows.ASANetwork.Helpers
+{
+    /// <summary>
+    /// Creates the parent folder when missing, then overwrites any existing file at the path with
+    /// the given text.
+    /// </summary>
+    public static class TempFileWriteHelper
+    {
+        public static void WriteFile(string filePath, string content)
+        {
+            // create dir if it's not exist
+            var dirName = Path.GetDirectoryName(filePath);
+            // A bare file name yields an empty or null directory name, so this check and the
+            // create call only work for paths that include a folder.
+            if (!Directory.Exists(dirName))
+            {
+                Directory.CreateDirectory(dirName);
+            }
+
+            File.WriteAllText(filePath, content);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using Jalvefen.Windows.Konfort.Contracts;
+
+namespace Jalvefen.Windows.Konfort.Serializer.Command
+{
+    /// <summary>
+    /// Classe contenente i riferimenti ai metodi per serializzare e deserializzare il comando di  
+    /// richiesta stato del processo CANAPI.
+    /// </summary>
+    public class KCGetStatusSerializer : GenericSerializer
+    {
+        /// <summary>
+        /// This is a request with no parameters and a 7-byte frame.
+        /// </summary>
+        public KCGetStatusSerializer()
+        {
+            m_AbstractCommand = KCGetStatus.ABSTRACTCOMMAND;
+            m_cmdID = KCGetStatus.COMMANDID;
+            m_context = (byte)KCGetStatus.CONTEXT;
+        }
+
+        protected override List<byte> GetPars(KonfortCommand aCommand, byte idConn)
+        {
+            List<byte> ret = new List<byte>();
+            return ret;
+        }
+
+        public override KonfortCommand DeSerializeCommand(List<byte> serialized, ref byte idConn, ref List<byte> rawData)
+        {
+            if (IsDeserializable(in serialized) == false)
+                return null;
+
+            // Only the frame check and the context/command-id match decide the result.
+            return new KCGetStatus();
+        }
+    }
+}

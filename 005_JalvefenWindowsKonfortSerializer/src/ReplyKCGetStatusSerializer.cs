@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Jalvefen.Windows.Konfort.Contracts;
+using Jalvefen.Windows.Konfort.Contracts.Enums;
+
+namespace Jalvefen.Windows.Konfort.Serializer.Command
+{
+    public class ReplyKCGetStatusSerializer : GenericSerializer
+    {
+        public ReplyKCGetStatusSerializer()
+        {
+            m_AbstractCommand = ReplyKCGetStatus.ABSTRACTCOMMAND;
+            m_cmdID = ReplyKCGetStatus.COMMANDID;
+            m_context = (byte)ReplyKCGetStatus.CONTEXT;
+        }
+
+        protected override List<byte> GetPars(KonfortCommand aCommand, byte idConn)
+        {
+            var serialized = new List<byte>() { (aCommand as KonfortReply).Result };
+
+            var messageStatus = aCommand as ReplyKCGetStatus;
+            serialized.Add((byte)messageStatus.KonfortRequestType);
+            // UTF-16 little-endian gives two bytes per character, yet only a single zero byte
+            // follows as terminator.
+            var textBytes = new List<byte>(Encoding.Unicode.GetBytes(messageStatus.ID_order));
+            serialized.AddRange(textBytes);
+            serialized.Add(0);//encoding string terminator
+
+            
+
+            return serialized;
+        }
+
+        public override KonfortCommand DeSerializeCommand(List<byte> serialized, ref byte idConn, ref List<byte> rawData)
+        {
+            if(!IsDeserializable(serialized))
+            {
+                return null;
+            }
+
+            var Pars = ExtractPars(serialized);
+
+            byte ret = Pars[0];
+            if (ret != 0)
+            {
+                // Errors carry no request type or order id, so defaults are filled in.
+                return new ReplyKCGetStatus(ret, KonfortRequestType.None, "");
+            }
+
+            byte requestType = Pars[1];
+
+            String idOrder = null;
+            // The order id is optional; with only result and request type it stays null, unlike
+            // the empty string used on error.
+            if (Pars.Count > 2)
+            {
+                // All remaining bytes, terminator included, are decoded, so an odd count leaves a
+                // trailing partial character in the string.
+                var orderIDArray = Pars.GetRange(2, Pars.Count - 2);
+                idOrder = Encoding.Unicode.GetString(orderIDArray.ToArray());
+            }
+
+            return new ReplyKCGetStatus(ret, (KonfortRequestType)requestType, idOrder);
+        }
+    }
+}
