@@ -8,8 +8,8 @@ using TPipe.Server;
 namespace Jalvefen.Windows.Konfort.ChannelTPipe
 {
     /// <summary>
-    /// Client channel over a TPipe named pipe; commands go out as ASCII strings and incoming
-    /// strings are re-encoded as UTF-8 bytes before deserializing.
+    /// Client channel over a TPipe named pipe; frames travel as Latin-1 text, one character a byte,
+    /// both ways.
     /// </summary>
     public class KonfortChannelClientTPipe : KonfortChannelClient {
 
@@ -32,9 +32,7 @@ namespace Jalvefen.Windows.Konfort.ChannelTPipe
         {
             try
             {
-                // ASCII decoding replaces any serialized byte above 127 with '?', so the
-                // serializer must produce 7-bit output for the payload to survive the pipe.
-                string message = System.Text.Encoding.ASCII.GetString((this.m_Serializer.serialize(aCommand, this.m_IdConn).ToArray<byte>()));
+                string message = System.Text.Encoding.GetEncoding(28591).GetString((this.m_Serializer.serialize(aCommand, this.m_IdConn).ToArray<byte>()));
                     this.m_NamedPipe.Write(message);
             }
             catch (Exception e)
@@ -110,9 +108,7 @@ namespace Jalvefen.Windows.Konfort.ChannelTPipe
         {
             List<byte> sicsPayload = new List<byte>();
 
-            // The content is re-encoded as UTF-8 while outgoing text was ASCII-decoded; both give
-            // the same bytes only for 7-bit text.
-            List<byte> listContent = new List<byte>((System.Text.Encoding.UTF8.GetBytes(args.Content)));
+            List<byte> listContent = new List<byte>((System.Text.Encoding.GetEncoding(28591).GetBytes(args.Content)));
             // The deserializer may update m_IdConn through the ref argument, so the id used by
             // later sends can come from incoming messages.
             KonfortCommand cmd = this.m_Serializer.deserialize( listContent, 

@@ -29,9 +29,13 @@ namespace Jalvefen.Windows.Konfort.ChannelTPipe
 
         public override void SendCommand(KonfortCommand aCommand)
         {            
-            // Same ASCII conversion as the client: bytes above 127 become '?', so both ends must
-            // agree on 7-bit payloads.
-            string message = System.Text.Encoding.ASCII.GetString((this.m_Serializer.serialize(aCommand, this.m_IdConn).ToArray<byte>()));       
+            // The connection id of the connection reply is kept for every later frame.
+            if (aCommand.AbstractCommand == ReplyKCConnection.ABSTRACTCOMMAND)
+            {
+                m_IdConn = ((ReplyKCConnection)aCommand).IDConn;
+            }
+            // Same Latin-1 conversion as the client: one character a byte.
+            string message = System.Text.Encoding.GetEncoding(28591).GetString((this.m_Serializer.serialize(aCommand, this.m_IdConn).ToArray<byte>()));       
                  this.m_NamedPipe.Write(message);
         }        
 
@@ -90,9 +94,7 @@ namespace Jalvefen.Windows.Konfort.ChannelTPipe
             // Do your remote call logic in this method
             List<byte> sicsPayload = new List<byte>();
 
-            // UTF-8 re-encoding of the received text mirrors the client and matches the sent bytes
-            // only for ASCII content.
-            List<byte> listContent = new List<byte>((System.Text.Encoding.UTF8.GetBytes(args.Content)));
+            List<byte> listContent = new List<byte>((System.Text.Encoding.GetEncoding(28591).GetBytes(args.Content)));
             // m_IdConn is passed by ref and may be replaced by the id carried in the message,
             // which later sends then reuse.
             KonfortCommand cmd = this.m_Serializer.deserialize(listContent, 

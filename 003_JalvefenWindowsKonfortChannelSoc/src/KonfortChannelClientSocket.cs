@@ -188,7 +188,7 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
                 // reply is always set here.
                 switch (ricezioneRappFileDwnLoad.FileID)
                 {
-                    case RAPP_FILE_ID.LOG_REPORT:
+                    case RAPP_FILE_ID.RAPP_FILE_ASA_REPORT:
                     var ortReport = new KonfortOrderReportFile();
                     ortReport.Deserialize(totalRxData.ToArray());
                     ricezioneRappFileDwnLoad.File = ortReport;

@@ -45,6 +45,15 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
             m_socListener = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         }
 
+        /// <summary>
+        /// Listens on the given address instead of the host's last IPv4 address.
+        /// </summary>
+        public KonfortChannelServerSocket(in int a_Port, in IKonfortSerializer a_Serializer, IPAddress ipAddress) {
+            m_Serializer = a_Serializer;
+            m_localEndPoint = new IPEndPoint(ipAddress, a_Port);
+            m_socListener = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+        }
+
 
         public override void Connect() {
             try {

@@ -22,8 +22,6 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
 
             var messageStatus = aCommand as ReplyKCGetStatus;
             serialized.Add((byte)messageStatus.KonfortRequestType);
-            // UTF-16 little-endian gives two bytes per character, yet only a single zero byte
-            // follows as terminator.
             var textBytes = new List<byte>(Encoding.Unicode.GetBytes(messageStatus.ID_order));
             serialized.AddRange(textBytes);
             serialized.Add(0);//encoding string terminator
@@ -56,9 +54,8 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
             // the empty string used on error.
             if (Pars.Count > 2)
             {
-                // All remaining bytes, terminator included, are decoded, so an odd count leaves a
-                // trailing partial character in the string.
-                var orderIDArray = Pars.GetRange(2, Pars.Count - 2);
+                // The final terminator byte is left out of the UTF-16 order id.
+                var orderIDArray = Pars.GetRange(2, Pars.Count - 3);
                 idOrder = Encoding.Unicode.GetString(orderIDArray.ToArray());
             }
 

@@ -10,5 +10,6 @@ namespace Jalvefen.Windows.Konfort.Contracts.Enums
         ORD_PROGRESS,
         ORD_FINISH,
         ORD_DISCHARGE,
+        None = 0xFF,
     };
 }

@@ -5,6 +5,7 @@ namespace Jalvefen.Windows.Konfort.Contracts.Enums
     /// </summary>
     public enum RAPP_FILE_ID
     {
+        NONE = -1,
         RAPP_FILE_INFO = 0,
         RAPP_FILE_REPORT,
         RAPP_FILE_REPORT_OFFSET,

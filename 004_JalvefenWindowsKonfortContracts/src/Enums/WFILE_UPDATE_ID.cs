@@ -6,5 +6,6 @@ namespace Jalvefen.Windows.Konfort.Contracts.Enums
     public enum WFILE_UPDATE_ID
     {
         WFILE_FILE_ASA_REPORT = 0,
+        NONE = 0xFF,
     };
 }

@@ -381,13 +381,12 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
             fileContent.Append($"R_PS_RR,{RecoveredRefrigerantQuantity};");
             fileContent.Append($"R_PS_DO,{RecoveredOilQuantity};");
             fileContent.Append($"R_VA_VU,{PressureAfterVacuum};");
-            fileContent.Append($"R_TE_VU,{VacuumDuration.TotalSeconds};");
+            fileContent.Append($"R_TE_VU,{(int)VacuumDuration.TotalMinutes};");
             fileContent.Append($"R_PS_UV,{LoadedUVTrackerQuantity};");
             // Operator, temperatures, check result and workshop details are not written.
             fileContent.Append("R_REF_T," + RefrigerantType + ";");
-            // Encoding.ASCII turns any non-ASCII character, for example in RefrigerantType, into
-            // '?'.
-            return Encoding.ASCII.GetBytes(fileContent.ToString());
+            // UTF-16 little-endian, as Deserialize(byte[]) reads it.
+            return Encoding.Unicode.GetBytes(fileContent.ToString());
         }
 
         #endregion

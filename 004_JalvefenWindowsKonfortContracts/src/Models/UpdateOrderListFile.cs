@@ -72,7 +72,8 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
             }
             // The trailing EOF byte is removed before decoding so it does not become text.
             file = file.Take(file.Count() - 1).ToArray();
-            string[] lines = Encoding.Unicode.GetString(file).Split('\n');
+            // The request type is one ASCII byte ahead of the UTF-16 text, as Serialize writes it.
+            string[] lines = (Encoding.ASCII.GetString(file, 0, 1) + Encoding.Unicode.GetString(file, 1, file.Length - 1)).Split('\n');
             // Each order spans as many lines as ReportsFieldIndex has names. An order is built
             // only when the last line of its group arrives, so an incomplete trailing group is
             // dropped, including the empty string after a final '\n'.
@@ -113,13 +114,13 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
 
                     if(shift == maxFields - 1)
                     {
-                        orders.Add(new RepairOrder(fields[(int)ReportsFieldIndex.ASA_REPORT_ANNOTATIONS],
-                            fields[(int)ReportsFieldIndex.ASA_REPORT_TYPE],
-                            fields[(int)ReportsFieldIndex.ASA_REPORT_CUSTOMER_NAME],
-                            fields[(int)ReportsFieldIndex.ASA_REPORT_CUSTOMER_SURNAME],
-                            fields[(int)ReportsFieldIndex.ASA_REPORT_VEHICLE_BRAND],
-                            fields[(int)ReportsFieldIndex.ASA_REPORT_VEHICLE_MODEL],
-                            fields[(int)ReportsFieldIndex.ASA_REPORT_PLATE]));
+                        orders.Add(new RepairOrder(fields[(int)ReportsFieldIndex.Id],
+                            fields[(int)ReportsFieldIndex.Plate],
+                            fields[(int)ReportsFieldIndex.ACKSN],
+                            fields[(int)ReportsFieldIndex.CustomerName],
+                            fields[(int)ReportsFieldIndex.CustomerSurname],
+                            fields[(int)ReportsFieldIndex.VehicleBrand],
+                            fields[(int)ReportsFieldIndex.VehicleModel]));
                     }
                 }
                 lineIndex++;
