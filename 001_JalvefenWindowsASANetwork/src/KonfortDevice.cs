@@ -130,7 +130,7 @@ namespace Jalvefen.Windows.ASANetwork
             logger?.Debug("Taking write privileges within the connection...");
 
             // Take privileges to the konfort
-            var commandTakeWritePriviles = new KCConnection(Konfort.Contracts.Enums.CONN_ACTION.CONN_TAKE, Konfort.Contracts.Enums.PRM_TYPE.PRM_WRITE);
+            var commandTakeWritePriviles = new KCConnection(Konfort.Contracts.Enums.CONN_ACTION.CONNECT, Konfort.Contracts.Enums.PRM_TYPE.PRM_WRITE);
             // Write privilege is a precondition for everything else; on failure State becomes
             // ERROR and the serial number, model and firmware stay null.
             if (!konfortConnection.Send(commandTakeWritePriviles).ResultOk)
@@ -187,7 +187,7 @@ namespace Jalvefen.Windows.ASANetwork
             // Ask the konfort its firmware version
             logger?.Debug("Asking the konfort for its firmware version...");
 
-            var cmdGetFirmwareVersion = new KCGetVersion(Konfort.Contracts.Enums.TVER_TYPE.VERSTYP_FIRM);
+            var cmdGetFirmwareVersion = new KCGetVersion(Konfort.Contracts.Enums.TVER_TYPE.TVER_APP_USER);
             var firmwareGetVersionResponse = konfortConnection.Send(cmdGetFirmwareVersion);
 
             // A failed firmware query does not set ERROR; FirmwareVersion simply stays null.
@@ -254,9 +254,9 @@ namespace Jalvefen.Windows.ASANetwork
            
             switch (workingOrderResponse.KonfortRequestType)
             {
-                case Konfort.Contracts.Enums.KonfortRequestType.ORDER_NONE:
-                case Konfort.Contracts.Enums.KonfortRequestType.ORDER_TORESUME:
-                case Konfort.Contracts.Enums.KonfortRequestType.ORDER_COMPLETED:
+                case Konfort.Contracts.Enums.KonfortRequestType.ORD_GET_LIST:
+                case Konfort.Contracts.Enums.KonfortRequestType.ORD_DISCHARGE:
+                case Konfort.Contracts.Enums.KonfortRequestType.ORD_FINISH:
 
                     // Discharge prevoius order, if necessary
                     DischargeOrder?.Invoke(orderKey);
@@ -270,13 +270,13 @@ namespace Jalvefen.Windows.ASANetwork
                     // Send a list file together with the order the device is currently reporting, so that
                     // the konfort discharges it immediately without taking it.
                     var updateOrderListFile = new Konfort.Contracts.Models.UpdateOrderListFile(
-                                Konfort.Contracts.Enums.KonfortRequestType.ORDER_NONE,
+                                Konfort.Contracts.Enums.KonfortRequestType.ORD_GET_LIST,
                                 orders,
                                 workingOrderResponse.ID_order);
 
                     // On failure the method returns with polling still stopped; only a later
                     // Start, refresh or reconnect path resumes it.
-                    var updateResponse = konfortConnection.Send(new KCUpdateFile(updateOrderListFile, Konfort.Contracts.Enums.WFILE_UPDATE_ID.LIST_MOBILE_INCREMENTALI));
+                    var updateResponse = konfortConnection.Send(new KCUpdateFile(updateOrderListFile, Konfort.Contracts.Enums.WFILE_UPDATE_ID.WFILE_FILE_ASA_REPORT));
 
                     if (!updateResponse.ResultOk)
                     {
@@ -290,8 +290,8 @@ namespace Jalvefen.Windows.ASANetwork
                     }
 
                     break;
-                case Konfort.Contracts.Enums.KonfortRequestType.REQ_ACCEPTED:
-                case Konfort.Contracts.Enums.KonfortRequestType.REQ_DIAGNOSED:
+                case Konfort.Contracts.Enums.KonfortRequestType.ORD_TAKE:
+                case Konfort.Contracts.Enums.KonfortRequestType.ORD_PROGRESS:
                     
                     // If no TakeOrder subscriber exists, takeOrderResult is null and the next line
                     // throws NullReferenceException.

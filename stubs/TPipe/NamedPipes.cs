@@ -51,10 +51,12 @@ namespace TPipe.Server
             }
         }
 
+        /// <summary>Messages can be written from now on.</summary>
+        protected void Attach(PipeStream stream) { writer = new BinaryWriter(stream); }
+
         /// <summary>Reads messages until the other end goes away.</summary>
         protected void Serve(PipeStream stream)
         {
-            writer = new BinaryWriter(stream);
             var reader = new BinaryReader(stream);
             try
             {
@@ -100,6 +102,7 @@ namespace TPipe.Server
                 Status = CommunicationState.NotConnected;
                 return;
             }
+            Attach(stream);
             Status = CommunicationState.Connected;
             Run(() =>
             {
@@ -145,6 +148,7 @@ namespace TPipe.Server
                         {
                             return;
                         }
+                        Attach(stream);
                         Status = PipeServerStatus.Connected;
                         Status = PipeServerStatus.ServingClient;
                         Serve(stream);

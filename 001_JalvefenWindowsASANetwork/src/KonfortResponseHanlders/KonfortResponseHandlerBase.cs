@@ -1,6 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
 using NLog;
 using Jalvefen.Windows.ASANetwork.Interfaces;
 using Jalvefen.Windows.Konfort.Contracts;
+using Jalvefen.Windows.Konfort.Contracts.Enums;
+using Jalvefen.Windows.Konfort.Contracts.Models;
 
 namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
 {
@@ -25,5 +29,28 @@ namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
         }
 
         internal abstract KonfortReply HandleResponse(KonfortReply konfortReply);
+
+        /// <summary>
+        /// True when the reply is a successful status reply whose station request is the given one.
+        /// </summary>
+        protected static bool IsRequest(KonfortReply konfortReply, KonfortRequestType requestType, out ReplyKCGetStatus status)
+        {
+            status = konfortReply as ReplyKCGetStatus;
+            return status != null && status.ResultOk && status.KonfortRequestType == requestType;
+        }
+
+        /// <summary>
+        /// Hands the reply to the next handler; at the end of the chain it comes back as it is.
+        /// </summary>
+        protected KonfortReply PassOn(KonfortReply konfortReply) => nextHandler?.HandleResponse(konfortReply) ?? konfortReply;
+
+        /// <summary>
+        /// Sends the order list to the station, with the request and the order id it answers.
+        /// </summary>
+        protected KonfortReply SendOrderList(KonfortRequestType requestType, IEnumerable<RepairOrder> orders, string orderId)
+        {
+            var orderList = new UpdateOrderListFile(requestType, orders ?? Enumerable.Empty<RepairOrder>(), orderId);
+            return konfortConnection.Send(new KCUpdateFile(orderList, WFILE_UPDATE_ID.WFILE_FILE_ASA_REPORT));
+        }
     }
 }

@@ -186,8 +186,7 @@ namespace Jalvefen.Windows.ASANetwork.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Errore di connessione SQL verso KONFORT: {0}.
-        ///Ricercare manualmente eventuali stazioni collegate dal bottone &apos;{1}&apos;..
+        ///   Looks up a localized string similar to Errore di connessione SQL verso KONFORT: {0}..
         /// </summary>
         internal static string KONFORT_CONNECTING_ERROR_MESSAGE {
             get {

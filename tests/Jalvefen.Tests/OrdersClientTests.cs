@@ -1,0 +1,122 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using AxoNet.AwnClient;
+using Jalvefen.Windows.ASANetwork;
+using Jalvefen.Windows.ASANetwork.Helpers;
+using Jalvefen.Windows.ASANetwork.Properties;
+using Jalvefen.Windows.Konfort.Contracts.Models;
+using Xunit;
+
+namespace Jalvefen.Tests
+{
+    /// <summary>
+    /// The orders client on the ASA network stand-in: a temporary folder with Services.xml, the
+    /// report style sheet and the network's order files, as the program's working folder.
+    /// </summary>
+    public class OrdersClientTests : IDisposable
+    {
+        private static readonly string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Jalvefen", "Konfort", "data", "asanetwork");
+        private static readonly string[] DataFiles = { "orders_map", "AwnOrderList.xml", "AwnOrderClient.running" };
+        private readonly string previousFolder = Environment.CurrentDirectory;
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "asa-test-" + Guid.NewGuid().ToString("N"));
+        private readonly string[] savedData;
+        private readonly string savedCountry = Settings.Default.ASAReportCountryCode, savedLanguage = Settings.Default.ASAReportLanguageCode;
+        internal readonly ASANetworkOrdersClient Client;
+
+        public OrdersClientTests()
+        {
+            savedData = DataFiles.Select(f => Path.Combine(DataFolder, f)).Select(f => File.Exists(f) ? File.ReadAllText(f) : null).ToArray();
+            foreach (var file in DataFiles) File.Delete(Path.Combine(DataFolder, file));
+            Directory.CreateDirectory(Path.Combine(folder, "orders"));
+            File.WriteAllText(Path.Combine(folder, "Services.xml"), "<Services><DLoc>TEST</DLoc><OrderFolder>orders</OrderFolder></Services>");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ASAReportStyleSheet.xslt"), Path.Combine(folder, "ASAReportStyleSheet.xslt"));
+            AddOrder("A1001", 1, "M-AS 1234");
+            AddOrder("A1002", 1, "B-XY 77");
+            Environment.CurrentDirectory = folder;
+            Client = new ASANetworkOrdersClient(new AwnOrderClient(), CultureInfo.GetCultureInfo("en-GB"));
+            Client.Connect();
+        }
+
+        public void Dispose()
+        {
+            Client.Disconnect();
+            Environment.CurrentDirectory = previousFolder;
+            for (int i = 0; i < DataFiles.Length; i++)
+            {
+                var path = Path.Combine(DataFolder, DataFiles[i]);
+                if (savedData[i] == null) File.Delete(path);
+                else File.WriteAllText(path, savedData[i]);
+            }
+            Settings.Default.ASAReportCountryCode = savedCountry;
+            Settings.Default.ASAReportLanguageCode = savedLanguage;
+            Settings.Default.Save();
+            Directory.Delete(folder, true);
+        }
+
+        internal void AddOrder(string number, int pos, string plate) => File.WriteAllText(Path.Combine(folder, "orders", $"{number}_{pos}.xml"),
+            $"<Order><Number>{number}</Number><Pos>{pos}</Pos><OrderState>WaitingForAssignment</OrderState><CustomerFirstName>Anna</CustomerFirstName>" +
+            $"<CustomerLastName>Schmidt</CustomerLastName><VehicleLicensePlate>{plate}</VehicleLicensePlate><VehicleManufacturer>Volkswagen</VehicleManufacturer>" +
+            "<VehicleModel>Golf</VehicleModel><VehicleKbaNumber>0603 ABC</VehicleKbaNumber><VehicleMileage>45200</VehicleMileage></Order>");
+
+        internal XElement OrderFile(string number, int pos) => XElement.Load(Path.Combine(folder, "orders", $"{number}_{pos}.xml"));
+
+        [Fact]
+        public void TakenOrderIsListedOnlyForItsStationAndSavedInTheMap()
+        {
+            Assert.Equal(new[] { "A1001|1", "A1002|1" }, Client.GetOrders("AKCAT123456").Select(o => o.Id).OrderBy(id => id));
+
+            Assert.True(Client.TakeOrder("A1001|1", "AKCAT123456").IsOrderTaken);
+            Assert.Equal("Activated", OrderFile("A1001", 1).Element("OrderState").Value);
+            Assert.Equal("TEST", OrderFile("A1001", 1).Element("OrderRealDLoc").Value);
+            Assert.Equal("A1001|1,AKCAT123456", File.ReadAllText(Path.Combine(DataFolder, "orders_map")).Trim());
+            Assert.True(Client.HasActiveOrders);
+
+            var forTaker = Client.GetOrders("AKCAT123456").Single(o => o.Id == "A1001|1");
+            Assert.Equal("AKCAT123456", forTaker.ACKSN);
+            Assert.DoesNotContain(Client.GetOrders("AKDAT654321"), o => o.Id == "A1001|1");
+            Assert.False(Client.TakeOrder("A1001|1", "AKDAT654321").IsOrderTaken);
+            Assert.False(Client.TakeOrder("Z9|1", "AKCAT123456").IsOrderTaken);
+        }
+
+        [Fact]
+        public void FinishedOrderGetsItsReportAndLeavesTheMap()
+        {
+            ASALocalizationHelper.SetASAReportCountry(new RegionInfo("DE"));
+            ASALocalizationHelper.SetASAReportLanguage(new CultureInfo("de-DE"));
+            Client.TakeOrder("A1001|1", "AKCAT123456");
+            var station = new FakeKonfortConnection();
+            var device = new KonfortDevice(station, 60000);
+            device.Initialize();
+            var report = new KonfortOrderReportFile { Date = new DateTime(2026, 3, 14, 9, 13, 0), RefrigerantType = "R1234YF", LoadedRefrigerantQuantity = 650, VacuumDuration = TimeSpan.FromMinutes(20), Operator = "Luca" };
+
+            Client.FinishOrder("A1001|1", device, report);
+
+            var reportFile = Path.Combine(folder, "OrdersReports", "ASA_OrderReport_A1001_1_AKCAT123456.xml");
+            var xml = XElement.Parse(File.ReadAllText(reportFile).Trim('\uFEFF'));
+            Assert.Equal("GERMAN", (string)xml.Attribute("country"));
+            Assert.Equal("GERMAN", (string)xml.Attribute("language"));
+            Assert.Equal("M-AS 1234", xml.Element("Vehicle").Element("LicensePlate").Value);
+            Assert.Equal("0603", xml.Element("Vehicle").Element("KBA2").Value);
+            Assert.Equal("R1234YF", xml.Element("Service").Element("Refrigerant").Element("Value").Value);
+            Assert.Equal("0.65", xml.Element("Refilling").Elements("Item").First().Element("Value").Value);
+            Assert.Equal("00:20:00", xml.Element("Vacuum").Elements("Item").Last().Element("Value").Value);
+            Assert.Equal("Finished", OrderFile("A1001", 1).Element("OrderState").Value);
+            Assert.Equal(Path.GetFullPath(reportFile), OrderFile("A1001", 1).Element("ReportFile").Value);
+            Assert.False(Client.HasWorkingOrder("AKCAT123456"));
+        }
+
+        [Fact]
+        public void DischargedOrderIsInterruptedWithTheAbortMessage()
+        {
+            Client.TakeOrder("A1002|1", "AKCAT123456");
+            Client.DischargeOrder("A1002|1");
+            Assert.Equal("Interrupted", OrderFile("A1002", 1).Element("OrderState").Value);
+            Assert.Equal(Resources.OPERATION_ABORTED_MESSAGE, OrderFile("A1002", 1).Element("Message").Value);
+            Assert.False(Client.HasWorkingOrder("AKCAT123456"));
+            Assert.False(Client.HasActiveOrders);
+        }
+    }
+}
