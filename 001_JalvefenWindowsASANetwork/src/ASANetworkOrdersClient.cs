@@ -660,10 +660,15 @@ namespace Jalvefen.Windows.ASANetwork
                 //if the order was being processed, force the device to cancel the order
                 if (this.ordersDeviceMap.ContainsKey(orderKey))
                 {
-                    this.logger?.Info($"The order '{orderKey}' was being processed from the konfort '{ordersDeviceMap[orderKey]}'. Going to notify it about the order deletion.");
+                    var workingSerialNumber = ordersDeviceMap[orderKey];
+                    this.logger?.Info($"The order '{orderKey}' was being processed from the konfort '{workingSerialNumber}'. Going to notify it about the order deletion.");
+
+                    // The order has left the network, so its assignment goes with it.
+                    this.ordersDeviceMap.Remove(orderKey);
+                    this.saveMap();
 
                     //fire event to force to abort the operation for device
-                    this.OrderDeleted?.Invoke(orderKey, ordersDeviceMap[orderKey]);
+                    this.OrderDeleted?.Invoke(orderKey, workingSerialNumber);
                 }
             }
             catch (Exception ex)

@@ -321,12 +321,16 @@ namespace Jalvefen.Windows.ASANetwork
         public void OrderDeleted(OrderKey deletedOrderKey)
         {
             // OrderKey is compared with != here, so the result depends on how OrderKey defines
-            // equality. A match currently has no further effect.
+            // equality.
             if (WorkingOrderKey != deletedOrderKey)
             {
                 throw new InvalidOperationException($"Konfort device '{SerialNumber}' is not working on order '{deletedOrderKey}' that seems " +
                     $"has been deleted.");
-            }           
+            }
+
+            // The station is told; its later completion or discharge of the order is skipped.
+            State = KonfortState.ORDER_DELETED;
+            konfortConnection.Send(new KCWAlarm(Konfort.Contracts.Enums.ALARM_TYPE.WALARM_ASANETWORK_ABORT_ORDER));
         }
 
         public override string ToString()
