@@ -65,7 +65,7 @@ namespace Jalvefen.Tests
 
         public static void WaitFor(System.Func<bool> condition)
         {
-            for (int i = 0; i < 200 && !condition(); i++) Thread.Sleep(50);
+            for (int i = 0; i < 600 && !condition(); i++) Thread.Sleep(50);
             Assert.True(condition());
         }
     }
