@@ -145,6 +145,22 @@ namespace Jalvefen.Tests
         }
 
         [Fact]
+        public void OrderInProgressAtRestartIsAbortedAfterFailedResumes()
+        {
+            Client.TakeOrder("A1002|1", "AKCAT123456");
+            Client.Disconnect();
+
+            var restarted = new ASANetworkOrdersClient(new AwnOrderClient(), CultureInfo.GetCultureInfo("en-GB"));
+            int tries = 0;
+            restarted.ResumeOrder += (key, serialNumber) => { Assert.Equal("AKCAT123456", serialNumber); tries++; return false; };
+            restarted.Connect();
+            FakeKonfortConnection.WaitFor(() => OrderFile("A1002", 1).Element("OrderState").Value == "Interrupted");
+            Assert.True(tries >= 4);
+            Assert.False(restarted.HasWorkingOrder("AKCAT123456"));
+            restarted.Disconnect();
+        }
+
+        [Fact]
         public void DischargedOrderIsInterruptedWithTheAbortMessage()
         {
             Client.TakeOrder("A1002|1", "AKCAT123456");
