@@ -129,8 +129,10 @@ namespace Jalvefen.Windows.ASANetwork
             {
                 this.logger?.Info($"Switching interface language from '{this.ordersClient.Language}' to '{cultureInfo.DisplayName}'.");
 
-                //Change language
+                //Change language, kept for the next start
                 this.ordersClient.Language = cultureInfo;
+                Settings.Default.UserLanguage = cultureInfo;
+                Settings.Default.Save();
                 // Only the UI thread's cultures change here. Timer and device threads keep their
                 // own cultures.
                 Thread.CurrentThread.CurrentCulture = cultureInfo;
@@ -270,8 +272,8 @@ namespace Jalvefen.Windows.ASANetwork
                 // The first choice is a copy under a folder named after the UI culture, such as
                 // ...\de-DE\MO_AC_KONFORT_STATIONS_MANAGER_DE.pdf. The fallback is the en-GB
                 // folder. Subfolders at any depth are searched.
-                var manualFile = manualsList.FirstOrDefault(m => m.EndsWith($@"{Settings.Default.UserLanguage}\{manualFileName}", StringComparison.InvariantCultureIgnoreCase)) ??
-                                 manualsList.FirstOrDefault(m => m.EndsWith($@"en-GB\{manualFileName}", StringComparison.InvariantCultureIgnoreCase));
+                var manualFile = manualsList.FirstOrDefault(m => m.EndsWith(Path.Combine($"{Settings.Default.UserLanguage}", manualFileName), StringComparison.InvariantCultureIgnoreCase)) ??
+                                 manualsList.FirstOrDefault(m => m.EndsWith(Path.Combine("en-GB", manualFileName), StringComparison.InvariantCultureIgnoreCase));
                 if (string.IsNullOrEmpty(manualFile))
                 {
                     MessageBox.Show($"{Resources.MISSING_MANUAL}\r\n{Resources.CONTACT_TECHNICAL_SUPPORT}", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
