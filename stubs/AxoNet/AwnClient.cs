@@ -121,8 +121,7 @@ namespace AxoNet.AwnClient
                 {
                     try
                     {
-                        var order = AwnOrder.Load(path);
-                        orders.Add(new AwnSend { Reference = new AwnReference { Order = order.Number }, Pos = order.Pos, Data = order, FilePath = path });
+                        orders.Add(AwnSend.For(AwnOrder.Load(path), path));
                         break;
                     }
                     catch (Exception ex) when (ex is IOException || ex is InvalidOperationException)
@@ -192,7 +191,7 @@ namespace AxoNet.AwnClient
                 using (var stream = File.OpenRead(LocalListFile))
                 {
                     var saved = (List<AwnOrder>)listSerializer.Deserialize(stream);
-                    lock (listLock) list = saved.Select(o => new AwnSend { Reference = new AwnReference { Order = o.Number }, Pos = o.Pos, Data = o }).ToList();
+                    lock (listLock) list = saved.Select(o => AwnSend.For(o)).ToList();
                 }
             }
             if (QueryOnStart) QueryOrder("*", -5);

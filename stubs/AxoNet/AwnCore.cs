@@ -70,6 +70,9 @@ namespace AxoNet.AwnCore
         public int Pos { get; set; }
         public IAwnData Data { get; set; }
         internal string FilePath { get; set; }
+
+        internal static AwnSend For(AwnOrder order, string filePath = null) =>
+            new AwnSend { Reference = new AwnReference { Order = order.Number }, Pos = order.Pos, Data = order, FilePath = filePath };
     }
 
     public class AwnFile : IAwnFile
