@@ -153,9 +153,9 @@ namespace Jalvefen.Windows.ASANetwork
                     //settings menu
                     if (control.GetType() == this.MS_TopMenu.GetType())
                     {
-                        localizer.ApplyResources(control, ((MenuStrip)control).Text, cultureInfo);
+                        localizer.ApplyResources(control, ((MenuStrip)control).Name, cultureInfo);
                         foreach (ToolStripItem menuItem in this.MS_TopMenu.Items)
-                            localizer.ApplyResources(menuItem, menuItem.Text, cultureInfo);
+                            localizer.ApplyResources(menuItem, menuItem.Name, cultureInfo);
                     }
                 }
                 //change asa language
@@ -736,7 +736,7 @@ namespace Jalvefen.Windows.ASANetwork
                 {
                     if (resourceManager.GetResourceSet(culture, true, false) != null)
                     {
-                        if (culture == CultureInfo.InvariantCulture)
+                        if (culture.Equals(CultureInfo.InvariantCulture))
                         {
                             culture = CultureInfo.GetCultureInfo("en-GB"); //Default culture info (non-language-specific cultures certainly doesn't exists...)
                         }

@@ -318,7 +318,8 @@ namespace AxoNet.AwnClient
         public event AwnClientQueryEventHandler QueryRunningEvent;
         public event AwnClientQueryEventHandler QueryEndedEvent;
 
-        protected override void Activate() { }
+        /// <summary>The grid is bound from the start: Mono's DataGrid throws when it loses focus unbound.</summary>
+        protected override void Activate() { DisplayAdapter?.Show(ResultList); }
 
         protected override void Deactivate() { abortQuery = true; }
 
@@ -393,7 +394,7 @@ namespace AxoNet.AwnClient
                 }
                 Display.TableStyles.Clear();
                 Display.TableStyles.Add(style);
-                Display.DataSource = table;
+                Display.DataSource = new DataView(table) { AllowNew = false }; // without a new-row line Mono's DataGrid takes focus while empty
             };
             if (Display.IsHandleCreated && Display.InvokeRequired) Display.BeginInvoke(fill);
             else fill();

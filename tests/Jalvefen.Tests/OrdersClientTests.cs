@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using AxoNet.AwnClient;
 using Jalvefen.Windows.ASANetwork;
@@ -14,20 +15,21 @@ using Xunit;
 namespace Jalvefen.Tests
 {
     /// <summary>
-    /// The orders client on the ASA network stand-in: a temporary folder with Services.xml, the
-    /// report style sheet and the network's order files, as the program's working folder.
+    /// A temporary folder with Services.xml, the report style sheet and the ASA network stand-in's
+    /// order files, as the program's working folder. The program's data files, settings and the
+    /// thread's cultures are put back afterwards.
     /// </summary>
-    public class OrdersClientTests : IDisposable
+    public abstract class NetworkFolderTest : IDisposable
     {
-        private static readonly string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Jalvefen", "Konfort", "data", "asanetwork");
+        protected static readonly string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Jalvefen", "Konfort", "data", "asanetwork");
         private static readonly string[] DataFiles = { "orders_map", "AwnOrderList.xml", "AwnOrderClient.running" };
         private readonly string previousFolder = Environment.CurrentDirectory;
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "asa-test-" + Guid.NewGuid().ToString("N"));
+        protected readonly string folder = Path.Combine(Path.GetTempPath(), "asa-test-" + Guid.NewGuid().ToString("N"));
         private readonly string[] savedData;
         private readonly string savedCountry = Settings.Default.ASAReportCountryCode, savedLanguage = Settings.Default.ASAReportLanguageCode;
-        internal readonly ASANetworkOrdersClient Client;
+        private readonly CultureInfo savedUserLanguage = Settings.Default.UserLanguage, savedCulture = CultureInfo.CurrentCulture, savedUICulture = CultureInfo.CurrentUICulture;
 
-        public OrdersClientTests()
+        protected NetworkFolderTest()
         {
             savedData = DataFiles.Select(f => Path.Combine(DataFolder, f)).Select(f => File.Exists(f) ? File.ReadAllText(f) : null).ToArray();
             foreach (var file in DataFiles) File.Delete(Path.Combine(DataFolder, file));
@@ -37,13 +39,10 @@ namespace Jalvefen.Tests
             AddOrder("A1001", 1, "M-AS 1234");
             AddOrder("A1002", 1, "B-XY 77");
             Environment.CurrentDirectory = folder;
-            Client = new ASANetworkOrdersClient(new AwnOrderClient(), CultureInfo.GetCultureInfo("en-GB"));
-            Client.Connect();
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
-            Client.Disconnect();
             Environment.CurrentDirectory = previousFolder;
             for (int i = 0; i < DataFiles.Length; i++)
             {
@@ -53,7 +52,10 @@ namespace Jalvefen.Tests
             }
             Settings.Default.ASAReportCountryCode = savedCountry;
             Settings.Default.ASAReportLanguageCode = savedLanguage;
+            Settings.Default.UserLanguage = savedUserLanguage;
             Settings.Default.Save();
+            Thread.CurrentThread.CurrentCulture = savedCulture;
+            Thread.CurrentThread.CurrentUICulture = savedUICulture;
             Directory.Delete(folder, true);
         }
 
@@ -63,6 +65,26 @@ namespace Jalvefen.Tests
             "<VehicleModel>Golf</VehicleModel><VehicleKbaNumber>0603 ABC</VehicleKbaNumber><VehicleMileage>45200</VehicleMileage></Order>");
 
         internal XElement OrderFile(string number, int pos) => XElement.Load(Path.Combine(folder, "orders", $"{number}_{pos}.xml"));
+    }
+
+    /// <summary>
+    /// The orders client on the ASA network stand-in.
+    /// </summary>
+    public class OrdersClientTests : NetworkFolderTest
+    {
+        internal readonly ASANetworkOrdersClient Client;
+
+        public OrdersClientTests()
+        {
+            Client = new ASANetworkOrdersClient(new AwnOrderClient(), CultureInfo.GetCultureInfo("en-GB"));
+            Client.Connect();
+        }
+
+        public override void Dispose()
+        {
+            Client.Disconnect();
+            base.Dispose();
+        }
 
         [Fact]
         public void TakenOrderIsListedOnlyForItsStationAndSavedInTheMap()
