@@ -136,34 +136,35 @@ namespace Jalvefen.Tests
         {
             ASALocalizationHelper.SetASAReportCountry(new RegionInfo("DE"));
             ASALocalizationHelper.SetASAReportLanguage(new CultureInfo("de-DE"));
-            var station = new KonfortStation.Station("AKCAT123456", System.Net.IPAddress.Loopback);
-            station.Start();
-            var scanner = new KonfortScanner();
-            KonfortDevice found = null;
-            scanner.KonfortFound += device => found = device;
-            scanner.Start();
-            FakeKonfortConnection.WaitFor(() => found != null);
-            Assert.Equal("K720", found.Model.Trim());
-            Assert.Same(found, scanner.GetCachedDevice("AKCAT123456"));
+            using (var station = new StationProcess("AKCAT123456"))
+            {
+                var scanner = new KonfortScanner();
+                KonfortDevice found = null;
+                scanner.KonfortFound += device => found = device;
+                scanner.Start();
+                FakeKonfortConnection.WaitFor(() => found != null);
+                Assert.Equal("K720", found.Model.Trim());
+                Assert.Same(found, scanner.GetCachedDevice("AKCAT123456"));
 
-            // Joined as the main window joins a found station to the orders client.
-            found.GetOrders += serialNumber => Client.GetOrders(serialNumber);
-            found.TakeOrder += (key, serialNumber) => Client.TakeOrder(key, serialNumber);
-            found.OrderCompleted += (key, report) => Client.FinishOrder(key, found, report);
-            found.Start();
-            FakeKonfortConnection.WaitFor(() => station.LastList?.Orders.Count() == 2);
+                // Joined as the main window joins a found station to the orders client.
+                found.GetOrders += serialNumber => Client.GetOrders(serialNumber);
+                found.TakeOrder += (key, serialNumber) => Client.TakeOrder(key, serialNumber);
+                found.OrderCompleted += (key, report) => Client.FinishOrder(key, found, report);
+                found.Start();
+                FakeKonfortConnection.WaitFor(() => station.HasSaid("order list received (ORD_GET_LIST ): 2 orders"));
 
-            station.Operate("take 1");
-            FakeKonfortConnection.WaitFor(() => found.State == KonfortState.PROCESSING_ORDER && station.Request == Windows.Konfort.Contracts.Enums.KonfortRequestType.ORD_PROGRESS);
-            Assert.Equal("A1001|1", (string)found.WorkingOrderKey);
+                station.Operate("take 1");
+                FakeKonfortConnection.WaitFor(() => found.State == KonfortState.PROCESSING_ORDER && station.HasSaid("order taken"));
+                Assert.Equal("A1001|1", (string)found.WorkingOrderKey);
 
-            File.WriteAllText("report.txt", "DATE,14/03/26;TIME,09:13;R_PS_RC_PRN,650;R_VA_VU,35;R_TE_VU,20;R_REF_T,R1234YF;");
-            station.Operate("finish report.txt");
-            FakeKonfortConnection.WaitFor(() => found.State == KonfortState.IDLE && station.Request == Windows.Konfort.Contracts.Enums.KonfortRequestType.ORD_GET_LIST);
-            Assert.Equal("Finished", OrderFile("A1001", 1).Element("OrderState").Value);
-            Assert.True(File.Exists(Path.Combine(folder, "OrdersReports", "ASA_OrderReport_A1001_1_AKCAT123456.xml")));
-            found.Dispose();
-            scanner.Stop();
+                File.WriteAllText("report.txt", "DATE,14/03/26;TIME,09:13;R_PS_RC_PRN,650;R_VA_VU,35;R_TE_VU,20;R_REF_T,R1234YF;");
+                station.Operate("finish report.txt");
+                FakeKonfortConnection.WaitFor(() => found.State == KonfortState.IDLE && station.HasSaid("request ORD_GET_LIST"));
+                Assert.Equal("Finished", OrderFile("A1001", 1).Element("OrderState").Value);
+                Assert.True(File.Exists(Path.Combine(folder, "OrdersReports", "ASA_OrderReport_A1001_1_AKCAT123456.xml")));
+                found.Dispose();
+                scanner.Stop();
+            }
         }
 
         [Fact]
@@ -176,9 +177,10 @@ namespace Jalvefen.Tests
             int tries = 0;
             restarted.ResumeOrder += (key, serialNumber) => { Assert.Equal("AKCAT123456", serialNumber); tries++; return false; };
             restarted.Connect();
-            FakeKonfortConnection.WaitFor(() => OrderFile("A1002", 1).Element("OrderState").Value == "Interrupted");
+            // The assignment leaves the map after the abort is written, so the file is read whole.
+            FakeKonfortConnection.WaitFor(() => !restarted.HasWorkingOrder("AKCAT123456"));
+            Assert.Equal("Interrupted", OrderFile("A1002", 1).Element("OrderState").Value);
             Assert.True(tries >= 4);
-            Assert.False(restarted.HasWorkingOrder("AKCAT123456"));
             restarted.Disconnect();
         }
 

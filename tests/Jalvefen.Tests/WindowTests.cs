@@ -12,7 +12,9 @@ using AxoNet.AwnClient;
 using AxoNet.AwnCore.Interfaces;
 using Jalvefen.Windows.ASANetwork;
 using Jalvefen.Windows.ASANetwork.Dialogs;
+using Jalvefen.Windows.ASANetwork.Enums;
 using Jalvefen.Windows.ASANetwork.Helpers;
+using Jalvefen.Windows.ASANetwork.Interfaces;
 using Jalvefen.Windows.ASANetwork.Properties;
 using Xunit;
 
@@ -174,6 +176,135 @@ namespace Jalvefen.Tests
             }
         }
 
+        [Fact]
+        public void OrderDeletedOnTheNetworkIsCalledOffOnItsStationAndItsReportSkipped()
+        {
+            using (var station = new StationProcess("AKCAT123456"))
+            {
+                var window = WindowWithTakenOrder(station, out var device);
+                File.Delete(Path.Combine(folder, "orders", "A1001_1.xml"));
+                WaitFor(() => station.HasSaid("alarm WALARM_ASANETWORK_ABORT_ORDER"));
+                Assert.Equal(KonfortState.ORDER_DELETED, device.State);
+                Assert.False(Field<ASANetworkOrdersClient>(window, "ordersClient").HasWorkingOrder("AKCAT123456"));
+
+                File.WriteAllText("report.txt", "DATE,14/03/26;TIME,09:13;R_PS_RC_PRN,650;R_REF_T,R1234YF;");
+                station.Operate("finish report.txt");
+                WaitFor(() => station.HasSaid("request ORD_GET_LIST"));
+                Assert.True(station.HasSaid("report cleared"));
+                Assert.Equal(KonfortState.IDLE, device.State);
+                Assert.False(Directory.Exists(Path.Combine(folder, "OrdersReports")));
+            }
+        }
+
+        [Fact]
+        public void LostStationResumesItsOrderOnReconnectAndAbortsItAtTheThirdFailure()
+        {
+            var station = new StationProcess("AKCAT123456");
+            try
+            {
+                var window = WindowWithTakenOrder(station, out var device);
+                var waiting = Field<Dictionary<string, int>>(window, "disconnectedDevices");
+                // The reconnect timer's handler, called as the timer calls it every 10 s: on a pool
+                // thread, while the window's thread takes the grid updates.
+                Action tick = () =>
+                {
+                    var pass = System.Threading.Tasks.Task.Run(() => Call(window, "TimerPingDisconnectedDevices_Tick", null, EventArgs.Empty));
+                    WaitFor(() => pass.IsCompleted);
+                    pass.Wait();
+                };
+
+                station.Dispose();
+                WaitFor(() => waiting.ContainsKey("AKCAT123456"));
+                tick();
+                Assert.Equal(1, waiting["AKCAT123456"]);
+                station = new StationProcess("AKCAT123456");
+                tick();
+                Assert.Empty(waiting);
+                Assert.Equal(KonfortState.PROCESSING_ORDER, device.State);
+                Assert.Equal("A1001|1", (string)device.WorkingOrderKey);
+
+                // Gone for good: the failures count from zero again, and the third aborts.
+                station.Dispose();
+                WaitFor(() => waiting.ContainsKey("AKCAT123456"));
+                tick();
+                tick();
+                Assert.Equal("Activated", OrderFile("A1001", 1).Element("OrderState").Value);
+                tick();
+                Assert.Equal("Interrupted", OrderFile("A1001", 1).Element("OrderState").Value);
+                Assert.Empty(waiting);
+                Assert.Null(Scanner(window).GetCachedDevice("AKCAT123456"));
+                Assert.Empty(Field<DataGridView>(window, "DGV_Devices").Rows);
+            }
+            finally
+            {
+                station.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ClosingAsksWhileAnOrderIsActiveThenAbortsItAndReleasesIdleStations()
+        {
+            using (var idle = new StationProcess("AKDAT654321", "127.0.0.2"))
+            using (var station = new StationProcess("AKCAT123456"))
+            {
+                var window = WindowWithTakenOrder(station, out var device);
+                WaitFor(() => Scanner(window).GetCachedDevice("AKDAT654321")?.State == KonfortState.IDLE);
+
+                Assert.Equal(new[] { Resources.CLOSING_WITH_ACTIVE_ORDERS }, AnswerMessageBoxes(window.Close));
+                Assert.False(window.IsDisposed);
+                Assert.Equal("Activated", OrderFile("A1001", 1).Element("OrderState").Value);
+
+                Assert.Single(AnswerMessageBoxes(window.Close, DialogResult.OK));
+                Assert.True(window.IsDisposed);
+                Assert.Equal("Interrupted", OrderFile("A1001", 1).Element("OrderState").Value);
+                Assert.Null(Scanner(window).GetCachedDevice("AKDAT654321"));
+                Assert.Same(device, Scanner(window).GetCachedDevice("AKCAT123456"));
+            }
+        }
+
+        /// <summary>
+        /// Ends what the program's exit would end for each window a test opened: its station scan,
+        /// its stations and their reconnect timer, and its orders client. Otherwise a station left
+        /// waiting to reconnect would take the next test's station.
+        /// </summary>
+        public override void Dispose()
+        {
+            foreach (var window in shown)
+            {
+                Scanner(window).Stop();
+                foreach (var device in Scanner(window).KonfortCachedDevices.ToList())
+                {
+                    try { device.Dispose(); } catch (KeyNotFoundException) { }
+                }
+                Field<System.Timers.Timer>(window, "timerPingDisconnectedDevices").Stop();
+                if (!window.IsDisposed) Field<ASANetworkOrdersClient>(window, "ordersClient").Disconnect();
+                window.Dispose();
+            }
+            base.Dispose();
+        }
+
+        private readonly List<Orders> shown = new List<Orders>();
+
+        /// <summary>
+        /// The main window opened as the program opens it, once the station has found it, got its
+        /// order list and taken the first order (A1001|1).
+        /// </summary>
+        private Orders WindowWithTakenOrder(StationProcess station, out KonfortDevice device)
+        {
+            ASALocalizationHelper.SetASAReportCountry(new RegionInfo("DE"));
+            var window = new Orders();
+            shown.Add(window);
+            window.Show();
+            WaitFor(() => station.HasSaid("order list received"));
+            station.Operate("take 1");
+            WaitFor(() => station.HasSaid("order taken"));
+            var found = device = Scanner(window).GetCachedDevice("AKCAT123456");
+            WaitFor(() => found.State == KonfortState.PROCESSING_ORDER);
+            return window;
+        }
+
+        private static IKonfortScanner Scanner(Orders window) => Field<IKonfortScanner>(window, "konfortScanner");
+
         private const string Manual = "MO_AC_KONFORT_STATIONS_MANAGER_DE.pdf";
 
         private static string ServicesDLoc() => XElement.Load("Services.xml").Element("DLoc").Value;
@@ -196,10 +327,10 @@ namespace Jalvefen.Tests
         }
 
         /// <summary>
-        /// Runs the call and closes each message box it shows (Mono's message box form), returning
+        /// Runs the call and answers each message box it shows (Mono's message box form), returning
         /// their texts.
         /// </summary>
-        private static List<string> AnswerMessageBoxes(Action call)
+        private static List<string> AnswerMessageBoxes(Action call, DialogResult answer = DialogResult.Cancel)
         {
             var texts = new List<string>();
             using (var timer = new Timer { Interval = 100 })
@@ -209,7 +340,7 @@ namespace Jalvefen.Tests
                     foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                     {
                         texts.Add(Field<string>(box, "msgbox_text"));
-                        box.Close();
+                        box.DialogResult = answer;
                     }
                 };
                 timer.Start();
