@@ -57,9 +57,21 @@ namespace AxoNet.AwnCore
             using (var stream = File.OpenRead(path)) return (AwnOrder)serializer.Deserialize(stream);
         }
 
+        /// <summary>The whole order is written again while a reader of the folder holds the file.</summary>
         internal void Save(string path)
         {
-            using (var stream = File.Create(path)) serializer.Serialize(stream, this);
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    using (var stream = File.Create(path)) serializer.Serialize(stream, this);
+                    return;
+                }
+                catch (IOException) when (attempt < 4)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
         }
     }
 
