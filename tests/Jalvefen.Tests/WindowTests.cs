@@ -223,7 +223,8 @@ namespace Jalvefen.Tests
                 Assert.Equal(KonfortState.PROCESSING_ORDER, device.State);
                 Assert.Equal("A1001|1", (string)device.WorkingOrderKey);
 
-                // Gone for good: the failures count from zero again, and the third aborts.
+                // Gone for good: the resumed station polls again, so the loss is seen; the failures
+                // count from zero again, and the third aborts.
                 station.Dispose();
                 WaitFor(() => waiting.ContainsKey("AKCAT123456"));
                 tick();
