@@ -274,8 +274,11 @@ namespace Jalvefen.Windows.ASANetwork
                 //remove the map
                 this.logger?.Debug($"Removing order key '{orderKey}' from the orders device map...");
                 
-                this.ordersDeviceMap.Remove(orderKey);
-                this.saveMap();
+                lock (this.ordersDeviceMap)
+                {
+                    this.ordersDeviceMap.Remove(orderKey);
+                    this.saveMap();
+                }
             }
         }
 
@@ -474,8 +477,10 @@ namespace Jalvefen.Windows.ASANetwork
                     }
 
                     //check if the order is already taken from another device
+                    // An order activated by another station, or not in the map, is refused below
+                    // for its state.
                     if (order.OrderState == AwnOrderState.Activated &&
-                        this.ordersDeviceMap[orderKey] == konfortSerialNumber)
+                        this.ordersDeviceMap.TryGetValue(orderKey, out var workingSerialNumber) && workingSerialNumber == konfortSerialNumber)
                     {
                         // Taking an order already owned by the same device succeeds without
                         // sending StartOrder again.
@@ -703,7 +708,7 @@ namespace Jalvefen.Windows.ASANetwork
                     this.logger?.Debug($"Resuming order '{orderKey}' failed... going to list it to resume it later...");
 
                     // A failed resume is retried by the timer in 5 s steps.
-                    this.ordersToResume.Add(orderKey);
+                    lock (this.ordersToResume) this.ordersToResume.Add(orderKey);
 
                     this.timerResumeOrder.Start();
                 }
@@ -728,7 +733,7 @@ namespace Jalvefen.Windows.ASANetwork
                 {
                     this.logger?.Debug($"Resuming order '{orderKey}' failed... going to list it to resume it later...");
 
-                    this.ordersToResume.Add(orderKey);
+                    lock (this.ordersToResume) this.ordersToResume.Add(orderKey);
 
                     this.timerResumeOrder.Start();
                 }
@@ -745,20 +750,26 @@ namespace Jalvefen.Windows.ASANetwork
             // only after a failure.
             this.timerResumeOrder.Stop();
 
-            // Iterates a copy because entries are removed from ordersToResume inside the loop.
-            foreach (var order in this.ordersToResume.ToArray())
+            // Iterates a copy because entries are removed from ordersToResume inside the loop. The
+            // crashed and resumed events queue orders, and takes and discharges change the map, on
+            // other threads: both are touched under their own locks, and passes run one at a time.
+            OrderKey[] queuedOrders;
+            lock (this.ordersToResume) queuedOrders = this.ordersToResume.ToArray();
+            lock (this.ordersResumeTries)
+            foreach (var order in queuedOrders)
             {
                 // An order whose mapping has gone was finished, discharged or aborted meanwhile.
                 // It needs no resume.
-                if (!this.ordersDeviceMap.ContainsKey(order)) //the device may have aborted or completed this order...
+                var deviceSerialNumber = this.GetWorkingDeviceSerialNumber(order);
+                if (deviceSerialNumber == null) //the device may have aborted or completed this order...
                 {
-                    this.ordersToResume.Remove(order);
+                    lock (this.ordersToResume) this.ordersToResume.Remove(order);
                     continue;
                 }
 
-                if (this.ResumeOrder.Invoke(order, this.ordersDeviceMap[order]))
+                if (this.ResumeOrder.Invoke(order, deviceSerialNumber))
                 {
-                    this.ordersToResume.Remove(order);
+                    lock (this.ordersToResume) this.ordersToResume.Remove(order);
                 }
                 else
                 {
@@ -775,13 +786,12 @@ namespace Jalvefen.Windows.ASANetwork
                         // if the order was selected.
                         this.abortOrder(order); //aborting order system-forced because the app has crashed for the order
                         
-                        this.ordersToResume.Remove(order);
+                        lock (this.ordersToResume) this.ordersToResume.Remove(order);
                         // The entry is removed again regardless of whether abortOrder removed it.
-                        this.ordersDeviceMap.Remove(order);
+                        lock (this.ordersDeviceMap) this.ordersDeviceMap.Remove(order);
 
-                        // Return ends the whole pass, so orders after this one in the list are not
-                        // tried in this tick.
-                        return;
+                        // The pass goes on with the orders after this one.
+                        continue;
                     }
 
                     this.ordersResumeTries[order]++;

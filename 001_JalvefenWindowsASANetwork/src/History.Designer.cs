@@ -78,7 +78,7 @@ namespace Jalvefen.Windows.ASANetwork
             this.awnHistoryClient1.License = "YOUR_LICENSE_KEY";
             this.awnHistoryClient1.ListSaveDir = null;
             this.awnHistoryClient1.SortKey = AxoNet.AwnCollection.AwnCollectionSortKey.DateTime;
-            this.awnHistoryClient1.TempDir = "C:\\Users\\jdoe\\AppData\\Local\\Temp\\";
+            this.awnHistoryClient1.TempDir = System.IO.Path.GetTempPath();
             this.awnHistoryClient1.ConnectEvent += new System.EventHandler(this.AwnHistoryClient1_ConnectEvent);
             this.awnHistoryClient1.DisconnectEvent += new System.EventHandler(this.AwnHistoryClient1_DisconnectEvent);
             this.awnHistoryClient1.QueryEndedEvent += new AxoNet.AwnClient.AwnClientQueryEventHandler(this.AwnHistoryClient1_QueryEndedEvent);

@@ -114,9 +114,9 @@ namespace Jalvefen.Windows.ASANetwork
                 return;
             }
 
-            // An error in any other state (for example INITIALIZED or DISCONNECTED) is thrown on
-            // the channel's event thread.
-            throw new Exception($"Unexpected channel connection error with Konfort connection in state '{State}'. Details: {errorMsg}");
+            // An error in any other state (for example a late one after Open timed out and set
+            // DISCONNECTED) is only logged: the channel's event thread must not throw.
+            logger?.Error($"Unexpected channel connection error with Konfort connection in state '{State}'. Details: {errorMsg}");
         }
 
         private void KonfortChannelClient_ChannelConnected(object sender)
@@ -221,7 +221,7 @@ namespace Jalvefen.Windows.ASANetwork
         public KonfortReply Send(KonfortCommand command)
         {
             // The state is checked before taking the lock, so a fault between the check and the
-            // send is reported only by the reply wait ending.
+            // send is reported when the reply wait ends.
             if (State != KonfortConnectionState.CONNECTED) throw new SendCommandException((int)command.m_CommandID, State);
 
             try
@@ -230,11 +230,16 @@ namespace Jalvefen.Windows.ASANetwork
                 // is not overwritten by another command.
                 lock (sendCommandResetEvent)
                 {
-                    konfortChannelClient.SendCommand(command);
-                    // The wait result is ignored: after 10 seconds with no reply, the previous
-                    // reply (or null) is returned.
-                    sendCommandResetEvent.Wait(10000);
+                    // A reply or signal left over from before this command is dropped.
                     sendCommandResetEvent.Reset();
+                    replyReceived = null;
+                    konfortChannelClient.SendCommand(command);
+                    // No reply within 10 seconds, or a channel fault while waiting, fails the send.
+                    if (!sendCommandResetEvent.Wait(10000))
+                        throw new TimeoutException($"No reply to command '{command.m_CommandID}' within 10 seconds.");
+                    sendCommandResetEvent.Reset();
+                    if (State != KonfortConnectionState.CONNECTED)
+                        throw new SendCommandException((int)command.m_CommandID, State);
 
                     return replyReceived;
                 }

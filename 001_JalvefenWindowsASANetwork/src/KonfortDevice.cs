@@ -274,13 +274,12 @@ namespace Jalvefen.Windows.ASANetwork
                                 orders,
                                 workingOrderResponse.ID_order);
 
-                    // On failure the method returns with polling still stopped; only a later
-                    // Start, refresh or reconnect path resumes it.
                     var updateResponse = konfortConnection.Send(new KCUpdateFile(updateOrderListFile, Konfort.Contracts.Enums.WFILE_UPDATE_ID.WFILE_FILE_ASA_REPORT));
 
                     if (!updateResponse.ResultOk)
                     {
                         logger?.Error($"Resuming order '{orderKey} to konfort '{SerialNumber}' failed.");
+                        timerPingDevice.Start();
                         return;
                     }
                     else
@@ -307,13 +306,14 @@ namespace Jalvefen.Windows.ASANetwork
                     else
                     {
                         logger?.Warn($"Resume of order '{orderKey}' failed for the Konfort '{SerialNumber}' due to reason: {takeOrderResult.Reason}.");
-                        // The ping timer is not restarted on this path.
                         State = KonfortState.IDLE;
+                        timerPingDevice.Start();
                         return;
                     }
 
-                // Any other device status leaves polling stopped and the state unchanged.
+                // Any other device status leaves the state unchanged; polling goes on.
                 default:
+                    timerPingDevice.Start();
                     return;
             }
         }
@@ -489,6 +489,8 @@ namespace Jalvefen.Windows.ASANetwork
 
         private void TimerPingDevice_Elapsed(object sender, ElapsedEventArgs e)
         {
+            // A refresh poll and a timer poll run one after the other, never together.
+            lock (responseHandlerBase)
             try
             {
                 // Stopped first so a slow Send cannot let the next Elapsed fire while this poll is
@@ -543,6 +545,7 @@ namespace Jalvefen.Windows.ASANetwork
             logger?.Info($"Disposing konfort device '{SerialNumber}'...");
             logger?.Debug("Stopping ping timer...");            
             timerPingDevice.Stop();
+            timerRefreshOrders.Stop();
 
             logger?.Debug("Closing konfort channel..");
             // Closing may raise ConnectionClosed, which stops the timer again and raises
@@ -552,6 +555,7 @@ namespace Jalvefen.Windows.ASANetwork
             Disposed?.Invoke(this);
 
             timerPingDevice.Dispose();
+            timerRefreshOrders.Dispose();
             // Nulled after disposal; the poll's finally uses ?. for this field, but other methods
             // that use it directly would throw NullReferenceException after Dispose.
             timerPingDevice = null;

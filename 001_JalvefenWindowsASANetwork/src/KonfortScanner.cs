@@ -22,6 +22,10 @@ namespace Jalvefen.Windows.ASANetwork
         #region Fields
 
         private readonly ConcurrentDictionary<string, KonfortDevice> konfortDevices = new ConcurrentDictionary<string, KonfortDevice>();
+        /// <summary>
+        /// The serial number of the device found under each mDNS instance name.
+        /// </summary>
+        private readonly Dictionary<string, string> serviceSerialNumbers = new Dictionary<string, string>();
         private Tmds.MDns.ServiceBrowser serviceBrowser;
         private readonly Logger logger = LogManager.GetCurrentClassLogger();
         private readonly string konfortServiceName = "_sc609._tcp";
@@ -116,13 +120,13 @@ namespace Jalvefen.Windows.ASANetwork
                     return;
                 }
 
-                // The instance name is used as the cache key for the duplicate check, but the
-                // device is stored under its SerialNumber; these must match for repeated
-                // announcements to be skipped.
+                // The device is stored under its SerialNumber, which the instance name may differ
+                // from: a repeated announcement is skipped by either.
                 string serviceKey = e.Announcement.Instance;
                 lock (konfortDevices)
                 {
-                    if (konfortDevices.ContainsKey(serviceKey))
+                    if (konfortDevices.ContainsKey(serviceKey) ||
+                        (serviceSerialNumbers.TryGetValue(serviceKey, out var serialNumber) && konfortDevices.ContainsKey(serialNumber)))
                     {
                         logger?.Debug($"Konfort with serial number '{serviceKey}' is already listed.");
                         return;
@@ -170,8 +174,15 @@ namespace Jalvefen.Windows.ASANetwork
                     logger?.Debug("Attacching konfort connection disconnected event...");
                     newKonfort.Disposed += Konfort_Disposed;
 
-                    // TryAdd leaves the cache unchanged if the serial number is already present.
-                    konfortDevices.TryAdd(newKonfort.SerialNumber, newKonfort);
+                    // A device already cached under this serial number stays; the new connection
+                    // is closed without disposing, which would take the cached one out.
+                    if (!konfortDevices.TryAdd(newKonfort.SerialNumber, newKonfort))
+                    {
+                        logger?.Debug($"Konfort with serial number '{newKonfort.SerialNumber}' is already listed.");
+                        newKonfortConnection.Close();
+                        return;
+                    }
+                    serviceSerialNumbers[serviceKey] = newKonfort.SerialNumber;
 
                     logger?.Debug("Firing new konfort found event.");
                     KonfortFound?.Invoke(newKonfort);

@@ -69,6 +69,8 @@ namespace Jalvefen.Windows.ASANetwork
 
             this.timerPingDisconnectedDevices.Elapsed += TimerPingDisconnectedDevices_Tick;
             this.timerUpdateASADLOC.Elapsed += TimerUpdateASADLOC_Elapsed;
+            // The DLoc update reads the text box and may show message boxes: it runs on the UI thread.
+            this.timerUpdateASADLOC.SynchronizingObject = this;
         }
 
         private void Form1_Load(object sender, EventArgs e)
@@ -76,9 +78,13 @@ namespace Jalvefen.Windows.ASANetwork
             try
             {
                 // Without a report country the selection dialog opens, and cancelling it closes
-                // the form.
+                // the form: then nothing more is loaded.
                 if (string.IsNullOrWhiteSpace(Settings.Default.ASAReportCountryCode))
+                {
                     this.changeCountry();
+                    if (string.IsNullOrWhiteSpace(Settings.Default.ASAReportCountryCode))
+                        return;
+                }
 
                 this.loadCountries();
                 this.loadLanguages();
@@ -293,8 +299,7 @@ namespace Jalvefen.Windows.ASANetwork
         {
             using (var dlg = new CountrySelection())
             {
-                // Cancelling closes the main form. Form1_Load still runs its remaining steps after
-                // this returns.
+                // Cancelling closes the main form, and Form1_Load stops after this returns.
                 if (dlg.ShowDialog() == DialogResult.Cancel)
                 {
                     this.Close();
@@ -693,19 +698,20 @@ namespace Jalvefen.Windows.ASANetwork
                 return;
             }
 
-            // Reconnect is true for user edits, which disconnect without closing for good, and
-            // false at startup, before any connection exists.
-            if (reconnect) //true = need disconnect, false = connection is only stopped
-                this.ordersClient.Disconnect(false);
-
             // This is a relative path resolved against the current directory. It is the same file
-            // name that the designer sets as awnOrderClient.ConfigFile.
+            // name that the designer sets as awnOrderClient.ConfigFile. Without it the client
+            // stays connected with its DLoc.
             var servicesXmlFile = new FileInfo("Services.xml");
             if (!servicesXmlFile.Exists)
             {
                 MessageBox.Show(Resources.ASA_SERVICES_XML_FILE_NOT_FOUND, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return; //no settings file
             }
+
+            // Reconnect is true for user edits, which disconnect without closing for good, and
+            // false at startup, before any connection exists.
+            if (reconnect) //true = need disconnect, false = connection is only stopped
+                this.ordersClient.Disconnect(false);
 
             var xmldoc = new XmlDocument();
             xmldoc.Load(servicesXmlFile.FullName);

@@ -96,8 +96,11 @@ namespace Jalvefen.Windows.ASANetwork
 
         internal void RemoveOrder(string orderNumber, int pos)
         {
-            ordersMap.Remove(new OrderKey(orderNumber, pos));
-            saveMap();
+            lock (ordersMap)
+            {
+                ordersMap.Remove(new OrderKey(orderNumber, pos));
+                saveMap();
+            }
         }
         
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
@@ -151,8 +154,12 @@ namespace Jalvefen.Windows.ASANetwork
                 {
                     try
                     {
-                        IEnumerable<string> orderMapRows = ordersMap.Select(kvp => string.Join(",", kvp.Key.Number, kvp.Key.Pos, kvp.Value));
-                        File.WriteAllLines(mapFilePath, orderMapRows);
+                        // The map is read under its lock, as the timer's save runs beside new ids.
+                        lock (ordersMap)
+                        {
+                            IEnumerable<string> orderMapRows = ordersMap.Select(kvp => string.Join(",", kvp.Key.Number, kvp.Key.Pos, kvp.Value));
+                            File.WriteAllLines(mapFilePath, orderMapRows);
+                        }
                         saved = true;
                         break;
                     }

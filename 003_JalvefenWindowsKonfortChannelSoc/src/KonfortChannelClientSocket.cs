@@ -28,6 +28,11 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
         private static String response = String.Empty;
 
         /// <summary>
+        /// One command's exchange at a time on the socket.
+        /// </summary>
+        private readonly object m_sendLock = new object();
+
+        /// <summary>
         /// The socket built here is replaced on every Connect, so this one only holds the receive
         /// timeout until the first connection.
         /// </summary>
@@ -72,7 +77,7 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
         }
         public override void Disconnect() {
             try {
-                m_client.Shutdown(SocketShutdown.Both);
+                if (m_client.Connected) m_client.Shutdown(SocketShutdown.Both);
                 // Release the socket.  
                 m_client.Close();
                 OnChannelDisConnected(this);
@@ -95,6 +100,8 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
             }
             catch (Exception ex) {
                 OnChannelErrorConnection(this, "Send failed: " + ex.Message);
+                // Nothing was sent, so no reply is waited for.
+                return receiveBuffer;
             }
             // Receive com data
             var buffer = new byte[512];
@@ -310,11 +317,11 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
 
         /// <summary>
         /// Returns at once; results and errors come back only through events, raised on a pool
-        /// thread.
+        /// thread. Commands sent together are exchanged one after the other.
         /// </summary>
         public override void SendCommand(KonfortCommand aCommand) {
             Task.Run(() => {
-                SendTask(aCommand);
+                lock (m_sendLock) SendTask(aCommand);
             });
         }
     }

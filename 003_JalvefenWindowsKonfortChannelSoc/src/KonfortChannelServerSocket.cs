@@ -11,9 +11,10 @@ using System.Net.Sockets;
 namespace Jalvefen.Windows.Konfort.ChannelSocket {
     /// <summary>
     /// Per-connection receive state; message is cleared after each read, while rawData collects
-    /// update-file blocks across reads.
+    /// update-file blocks across reads. workSocket is the connection the reads belong to.
     /// </summary>
     public class StateObject {
+        public Socket workSocket;
         public const int BufferSize = 512;
         public byte[] buffer = new byte[BufferSize];
         public List<byte> message = new List<byte>();
@@ -90,23 +91,36 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
             }
 
             Socket listener = (Socket)ar.AsyncState;
-            m_handler = listener.EndAccept(ar);
-            StateObject state = new StateObject();
+            try {
+                m_handler = listener.EndAccept(ar);
+            }
+            catch (ObjectDisposedException) {
+                // The listener was closed by Disconnect: accepting ends here.
+                return;
+            }
+            StateObject state = new StateObject { workSocket = m_handler };
 
             OnChannelConnected(this);
 
             // Accepting starts again only after the receive loop has begun, so the listener keeps
             // waiting for the next client.
-            m_handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
+            state.workSocket.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
             StartAccepting();
         }
 
         public void ReadCallback(IAsyncResult ar) {
             StateObject state = (StateObject)ar.AsyncState;
+            // The loop reads its own connection, even when a newer one has replaced m_handler.
+            Socket handler = state.workSocket;
 
             int bytesRead = 0;
             try {
-                bytesRead = m_handler.EndReceive(ar);
+                bytesRead = handler.EndReceive(ar);
+            }
+            catch (SocketException) {
+                // The client dropped the connection, e.g. reset it.
+                OnChannelErrorConnection(this, "Disconnected");
+                return;
             }
             catch {
                 // EndReceive fails when the handler has been closed, e.g. replaced by a new
@@ -120,9 +134,9 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
                     // A command is expected to arrive whole in a single read of up to 512 bytes,
                     // since message is cleared after each read.
                     var response = m_Serializer.deserialize(state.message, ref m_IdConn, ref lastBytes);
+                    // A frame that cannot be read is reported, and the next one is read as usual.
                     if (response == null) {
                         OnChannelErrorConnection(this, "Deserializzation failed: cannont deserialize");
-                        return;
                     }
 
                     else {
@@ -166,9 +180,10 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
 
             }
             state.message.Clear();
-            if(m_handler.Connected) {
+            // A read of zero bytes means the client closed the connection.
+            if(bytesRead > 0 && handler.Connected) {
                 try {
-                    m_handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
+                    handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
                 }
                 catch {
                     OnChannelErrorConnection(this, "Disconnected");
@@ -184,9 +199,11 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
                 // Release the socket.  
                 m_handler.Shutdown(SocketShutdown.Both);
             }
-            if (m_socListener.Connected) {
+            m_handler?.Close();
+            // A listening socket is bound, never connected: closing it frees the port.
+            if (m_socListener.IsBound) {
                 // Release the socket.  
-                m_socListener.Shutdown(SocketShutdown.Both);
+                m_socListener.Close();
                 OnChannelDisConnected(this);
             }
         }

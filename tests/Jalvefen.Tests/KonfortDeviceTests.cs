@@ -1,6 +1,11 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Jalvefen.Windows.ASANetwork;
 using Jalvefen.Windows.ASANetwork.Enums;
+using Jalvefen.Windows.ASANetwork.Exceptions;
 using Jalvefen.Windows.ASANetwork.Models;
 using Jalvefen.Windows.Konfort.Contracts;
 using Jalvefen.Windows.Konfort.Contracts.Enums;
@@ -18,7 +23,7 @@ namespace Jalvefen.Tests
         private OrderKey completedOrder, dischargedOrder;
         private KonfortOrderReportFile completedReport;
 
-        private KonfortDevice StartedDevice(bool takeAllowed = true)
+        private KonfortDevice StartedDevice(bool takeAllowed = true, bool start = true)
         {
             var device = new KonfortDevice(station, 50);
             device.Initialize();
@@ -26,7 +31,7 @@ namespace Jalvefen.Tests
             device.TakeOrder += (key, serialNumber) => new TakeOrderResult { IsOrderTaken = takeAllowed, SerialNumber = serialNumber };
             device.OrderCompleted += (key, report) => { completedOrder = key; completedReport = report; };
             device.DischargeOrder += key => dischargedOrder = key;
-            device.Start();
+            if (start) device.Start();
             return device;
         }
 
@@ -111,6 +116,61 @@ namespace Jalvefen.Tests
             FakeKonfortConnection.WaitFor(() => device.State == KonfortState.IDLE);
             Assert.Null(device.WorkingOrderKey);
             device.Dispose();
+        }
+
+        [Fact]
+        public void PollingGoesOnWhenAnOrderCannotBeResumedAndStopsAtDispose()
+        {
+            var device = StartedDevice(takeAllowed: false, start: false);
+            station.Status = Status(KonfortRequestType.ORD_TAKE);
+            device.ResumeOrder("A1|1");
+            Assert.Equal(KonfortState.IDLE, device.State);
+            station.Status = Status(KonfortRequestType.ORD_GET_LIST, "");
+            NextList(KonfortRequestType.ORD_GET_LIST);
+
+            // A refresh asked for just before Dispose polls no more.
+            device.RefreshOrders();
+            device.Dispose();
+            Thread.Sleep(200);
+            while (station.Sent.TryTake(out _)) { }
+            Thread.Sleep(800);
+            Assert.Empty(station.Sent);
+        }
+
+        /// <summary>A channel whose replies the test gives, late or not at all.</summary>
+        private class ScriptedChannel : KonfortChannelClient
+        {
+            public Func<KonfortCommand, KonfortReply> Answer = command => null;
+            public override void Connect() => OnChannelConnected(this);
+            public override void Disconnect() => OnChannelDisConnected(this);
+            public override void SendCommand(KonfortCommand command)
+            {
+                var reply = Answer(command);
+                if (reply != null) Task.Run(() => { Thread.Sleep(50); Raise(reply); });
+            }
+            public void Raise(KonfortReply reply) => OnReplyReceived(this, reply, reply.AbstractCommand);
+            public void Fail(string error) => OnChannelErrorConnection(this, error);
+        }
+
+        [Fact]
+        public void ConnectionSendReturnsOnlyItsOwnReply()
+        {
+            var channel = new ScriptedChannel();
+            var connection = new KonfortConnection(channel);
+            // A channel error before any connection is only logged.
+            channel.Fail("late connect error");
+            Assert.True(connection.Open());
+
+            channel.Raise(new ReplyKCWAlarm(0));
+            channel.Answer = command => new ReplyKCGetSerialNumber(0, "AKCAT123456");
+            Assert.IsType<ReplyKCGetSerialNumber>(connection.Send(new KCGetSerialNumber()));
+
+            channel.Answer = command => null;
+            Assert.Throws<SendCommandException>(() => connection.Send(new KCGetStatus()));
+
+            channel.Answer = command => { channel.Fail("connection lost"); return null; };
+            Assert.Throws<SendCommandException>(() => connection.Send(new KCGetStatus()));
+            Assert.Equal(KonfortConnectionState.FAULTED, connection.State);
         }
 
         [Fact]

@@ -102,6 +102,17 @@ namespace Jalvefen.Tests
             Assert.DoesNotContain(Client.GetOrders("AKDAT654321"), o => o.Id == "A1001|1");
             Assert.False(Client.TakeOrder("A1001|1", "AKDAT654321").IsOrderTaken);
             Assert.False(Client.TakeOrder("Z9|1", "AKCAT123456").IsOrderTaken);
+
+            // Activated by another workplace: not in this map, refused for its state. The stand-in's
+            // folder watch takes its first look a second after connecting.
+            System.Threading.Thread.Sleep(1100);
+            AddOrder("A1003", 1, "K-LM 5");
+            var activated = OrderFile("A1003", 1);
+            activated.Element("OrderState").Value = "Activated";
+            activated.Element("OrderState").AddAfterSelf(new XElement("OrderRealDLoc", "BAY9"));
+            activated.Save(Path.Combine(folder, "orders", "A1003_1.xml"));
+            FakeKonfortConnection.WaitFor(() => Client.awnOrderClient.OrderList.Count() == 3);
+            Assert.Equal("Order is in the wrong state 'Activated'.", Client.TakeOrder("A1003|1", "AKCAT123456").Reason);
         }
 
         [Fact]
@@ -170,17 +181,22 @@ namespace Jalvefen.Tests
         [Fact]
         public void OrderInProgressAtRestartIsAbortedAfterFailedResumes()
         {
+            Client.TakeOrder("A1001|1", "AKDAT654321");
             Client.TakeOrder("A1002|1", "AKCAT123456");
             Client.Disconnect();
 
             var restarted = new ASANetworkOrdersClient(new AwnOrderClient(), CultureInfo.GetCultureInfo("en-GB"));
             int tries = 0;
-            restarted.ResumeOrder += (key, serialNumber) => { Assert.Equal("AKCAT123456", serialNumber); tries++; return false; };
+            // The stations take their orders back when the network reports them at the start, then
+            // are lost: both orders, queued from the map, fail their resumes in every pass.
+            restarted.ResumeOrder += (key, serialNumber) => { Assert.Equal(key == "A1001|1" ? "AKDAT654321" : "AKCAT123456", serialNumber); return ++tries <= 2; };
             restarted.Connect();
-            // The assignment leaves the map after the abort is written, so the file is read whole.
-            FakeKonfortConnection.WaitFor(() => !restarted.HasWorkingOrder("AKCAT123456"));
+            // The first order's abort does not end the pass: the second is aborted too. The
+            // assignment leaves the map after the abort is written, so the file is read whole.
+            FakeKonfortConnection.WaitFor(() => !restarted.HasWorkingOrder("AKCAT123456") && !restarted.HasWorkingOrder("AKDAT654321"));
+            Assert.Equal("Interrupted", OrderFile("A1001", 1).Element("OrderState").Value);
             Assert.Equal("Interrupted", OrderFile("A1002", 1).Element("OrderState").Value);
-            Assert.True(tries >= 4);
+            Assert.True(tries >= 10);
             restarted.Disconnect();
         }
 

@@ -54,6 +54,22 @@ namespace Jalvefen.Tests
         }
 
         [Fact]
+        public void CancelledFirstStartDialogClosesTheWindowBeforeAnythingStarts()
+        {
+            Settings.Default.ASAReportCountryCode = "";
+            var window = new Orders();
+            shown.Add(window);
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) => Application.OpenForms.OfType<CountrySelection>().ToList().ForEach(dialog => dialog.DialogResult = DialogResult.Cancel);
+                timer.Start();
+                window.Show();
+            }
+            Assert.False(Field<ASANetworkOrdersClient>(window, "ordersClient").awnOrderClient.Active);
+            Assert.Equal("TEST", ServicesDLoc());
+        }
+
+        [Fact]
         public void ReportCountryAndLanguageMenusSaveTheChoiceAndMoveTheCheckMark()
         {
             ASALocalizationHelper.SetASAReportCountry(new RegionInfo("DE"));
@@ -124,6 +140,12 @@ namespace Jalvefen.Tests
                 Assert.Equal("WORKSHOP-B", text.Text);
                 // The cut text is taken 1 s later, as if typed.
                 WaitFor(() => ServicesDLoc() == "WORKSHOP-B" && client.Id == "WORKSHOP-B");
+
+                // Without Services.xml the client stays connected with its DLoc.
+                File.Move("Services.xml", "Services.xml.away");
+                Assert.Equal(new[] { Resources.ASA_SERVICES_XML_FILE_NOT_FOUND }, AnswerMessageBoxes(() => Call(window, "updateDLoc", "BAY4", true)));
+                Assert.True(client.awnOrderClient.Active);
+                File.Move("Services.xml.away", "Services.xml");
 
                 Assert.True(client.TakeOrder("A1001|1", "AKCAT123456").IsOrderTaken);
                 Call(window, "TSMI_Settings_DropDownOpening", null, EventArgs.Empty);

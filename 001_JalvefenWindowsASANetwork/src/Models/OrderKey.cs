@@ -66,14 +66,13 @@ namespace Jalvefen.Windows.ASANetwork.Models
         public static implicit operator OrderKey(string orderKey)
         {
             // Only the first and last segments are read, so "A|x|3" parses as number "A", pos 3.
-            // With no separator both reads give the whole text, and "7" fails on number "7" with
-            // pos 7.
+            // A text with no separator, such as "7", has no pos and is refused.
             string number = orderKey.Split('|').FirstOrDefault();
             if (string.IsNullOrEmpty(number))
                 throw new ArgumentException($"Invalid order key '{orderKey}'. The key does not have a valid order number.");
             // A number containing '|' does not round-trip, because ToString then yields extra
             // segments.
-            if (!int.TryParse(orderKey.Split('|').LastOrDefault(), out int pos))
+            if (orderKey.IndexOf('|') < 0 || !int.TryParse(orderKey.Split('|').LastOrDefault(), out int pos))
                 throw new ArgumentException($"Invalid order key '{orderKey}'. The key does not have a valid pos.");
             return new OrderKey(number, pos);
         }

@@ -371,10 +371,11 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
 
             StringBuilder fileContent = new StringBuilder();
             // 1. Colonna
-            fileContent.Append("DATE," + Date.ToString("dd/MM/yy") + ";");
+            // The invariant culture writes the '/' and ':' that Deserialize parses.
+            fileContent.Append("DATE," + Date.ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture) + ";");
             // Date and time go out as two separate entries, and the DATE case joins them back when
             // reading.
-            fileContent.Append("TIME," + Date.ToString("HH:mm") + ";");
+            fileContent.Append("TIME," + Date.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture) + ";");
             // 2. Colonna
             fileContent.Append($"R_PS_RC_PRN,{LoadedRefrigerantQuantity};");
             fileContent.Append($"R_PS_IO,{LoadedOilQuantity};");

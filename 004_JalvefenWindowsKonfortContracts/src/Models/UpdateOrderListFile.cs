@@ -29,14 +29,14 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
         }
 
         /// <summary>
-        /// This throws if OrderId or Orders is null, as the parameterless constructor leaves them.
+        /// A null OrderId or Orders, as the parameterless constructor leaves them, hashes as empty.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = 13;             // A prime number
             hash = (hash * 7) + RequestType.GetHashCode();   // Another prime number
-            hash = (hash * 7) + OrderId.GetHashCode();    // Another prime number
-            foreach(var order in Orders)
+            hash = (hash * 7) + (OrderId?.GetHashCode() ?? 0);    // Another prime number
+            foreach(var order in Orders ?? Enumerable.Empty<RepairOrder>())
             {
                 hash = (hash * 7) + order.GetHashCode();    // Another prime number
             }
@@ -53,6 +53,7 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
             if (other == null) return false;
             if (RequestType != other.RequestType) return false;
             if (OrderId != other.OrderId) return false;
+            if (Orders == null || other.Orders == null) return Orders == other.Orders;
             if (Orders.Count() != other.Orders.Count()) return false;
             // Orders are compared position by position using RepairOrder's own Equals.
             if (!Orders.SequenceEqual(other.Orders)) return false;
@@ -72,8 +73,10 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
             }
             // The trailing EOF byte is removed before decoding so it does not become text.
             file = file.Take(file.Count() - 1).ToArray();
-            // The request type is one ASCII byte ahead of the UTF-16 text, as Serialize writes it.
-            string[] lines = (Encoding.ASCII.GetString(file, 0, 1) + Encoding.Unicode.GetString(file, 1, file.Length - 1)).Split('\n');
+            // The request type's ASCII digits come ahead of the UTF-16 text, as Serialize writes
+            // them; the text starts with the UTF-16 '\n' (0x0A 0x00) that ends them.
+            int digits = Array.IndexOf(file, (byte)'\n');
+            string[] lines = (Encoding.ASCII.GetString(file, 0, digits) + Encoding.Unicode.GetString(file, digits, file.Length - digits)).Split('\n');
             // Each order spans as many lines as ReportsFieldIndex has names. An order is built
             // only when the last line of its group arrives, so an incomplete trailing group is
             // dropped, including the empty string after a final '\n'.
@@ -139,7 +142,7 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
             {
                 OrderId = "0";
             }
-            sb.Append(string.Format(OrderId + "\n"));
+            sb.Append(OrderId + "\n");
 
             foreach (var order in Orders)
             {
@@ -155,9 +158,9 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
             }
             sb.ToString();
             List<byte> farray = new List<byte>(Encoding.Unicode.GetBytes(sb.ToString()));
-            // Only the first ASCII character of the numeric request type is written, ahead of the
-            // UTF-16 text. For example, 12 gives the single byte 0x31.
-            farray.Insert(0, Encoding.ASCII.GetBytes(((int)RequestType).ToString()).First());
+            // The numeric request type is written as ASCII digits ahead of the UTF-16 text. For
+            // example, 1 gives the single byte 0x31.
+            farray.InsertRange(0, Encoding.ASCII.GetBytes(((int)RequestType).ToString()));
             farray.Add(EOF);
             return farray.ToArray();
         }

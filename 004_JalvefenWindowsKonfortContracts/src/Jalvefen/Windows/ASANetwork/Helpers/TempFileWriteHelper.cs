@@ -12,9 +12,8 @@ namespace Jalvefen.Windows.ASANetwork.Helpers
         {
             // create dir if it's not exist
             var dirName = Path.GetDirectoryName(filePath);
-            // A bare file name yields an empty or null directory name, so this check and the
-            // create call only work for paths that include a folder.
-            if (!Directory.Exists(dirName))
+            // A bare file name yields an empty directory name: the file goes to the current folder.
+            if (!string.IsNullOrEmpty(dirName) && !Directory.Exists(dirName))
             {
                 Directory.CreateDirectory(dirName);
             }
