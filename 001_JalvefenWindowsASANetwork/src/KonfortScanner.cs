@@ -174,6 +174,7 @@ namespace Jalvefen.Windows.ASANetwork
                     logger?.Debug("Attacching konfort connection disconnected event...");
                     newKonfort.Disposed += Konfort_Disposed;
 
+                    serviceSerialNumbers[serviceKey] = newKonfort.SerialNumber;
                     // A device already cached under this serial number stays; the new connection
                     // is closed without disposing, which would take the cached one out.
                     if (!konfortDevices.TryAdd(newKonfort.SerialNumber, newKonfort))
@@ -182,7 +183,6 @@ namespace Jalvefen.Windows.ASANetwork
                         newKonfortConnection.Close();
                         return;
                     }
-                    serviceSerialNumbers[serviceKey] = newKonfort.SerialNumber;
 
                     logger?.Debug("Firing new konfort found event.");
                     KonfortFound?.Invoke(newKonfort);

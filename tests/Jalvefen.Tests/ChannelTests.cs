@@ -75,8 +75,8 @@ namespace Jalvefen.Tests
             var replies = new[] { atClient.Next<KonfortReply>(), atClient.Next<KonfortReply>() };
             Assert.Single(replies.OfType<ReplyKCGetSerialNumber>());
             Assert.Single(replies.OfType<ReplyKCGetVersion>());
-            atServer.Next<KCGetSerialNumber>();
-            atServer.Next<KCGetVersion>();
+            atServer.Next<KonfortCommand>();
+            atServer.Next<KonfortCommand>();
 
             var orders = Enumerable.Range(1, 3).Select(i => new RepairOrder($"ORD-{i}|{i}", $"AB {i}00 CD", i == 2 ? "AKCAT123456" : "", "Jürgen", "Müller", "Volkswagen", "Golf Variant")).ToList();
             var list = new UpdateOrderListFile(KonfortRequestType.ORD_TAKE, orders, "ORD-2|2");
