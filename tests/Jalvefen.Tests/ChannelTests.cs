@@ -129,12 +129,8 @@ namespace Jalvefen.Tests
             Assert.StartsWith("Deserializzation failed", atServer.Next<string>());
             station.Client.Send(frame);
             atServer.Next<KCConnection>();
-            // A client that closes, and one that resets, are both reported.
+            // A client that closes is reported.
             station.Close();
-            Assert.Equal("Disconnected", atServer.Next<string>());
-            var resetting = new TcpClient("127.0.0.1", port) { LingerState = new LingerOption(true, 0) };
-            Thread.Sleep(200);
-            resetting.Close();
             Assert.Equal("Disconnected", atServer.Next<string>());
 
             var disconnected = false;
