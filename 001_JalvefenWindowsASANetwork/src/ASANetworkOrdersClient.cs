@@ -700,10 +700,10 @@ namespace Jalvefen.Windows.ASANetwork
             {
                 this.logger?.Info($"The application was crashed with the active order '{orderKey}'.");
 
-                // ResumeOrder is invoked without a null check, and the map indexer throws if the
-                // order has no device. Both end in the catch, and the order is then not queued for
-                // retry.
-                if (!this.ResumeOrder.Invoke(orderKey, this.ordersDeviceMap[orderKey]))
+                // ResumeOrder is invoked without a null check, and the assignment is read under the
+                // map's lock, null if the order has no device. A failure ends in the catch, and the
+                // order is then not queued for retry.
+                if (!this.ResumeOrder.Invoke(orderKey, this.GetWorkingDeviceSerialNumber(orderKey)))
                 {
                     this.logger?.Debug($"Resuming order '{orderKey}' failed... going to list it to resume it later...");
 
@@ -729,7 +729,7 @@ namespace Jalvefen.Windows.ASANetwork
 
                 // Same resume path as for a crash: try now, and queue the order for the timer if
                 // the device cannot take it back.
-                if (!this.ResumeOrder.Invoke(orderKey, this.ordersDeviceMap[orderKey]))
+                if (!this.ResumeOrder.Invoke(orderKey, this.GetWorkingDeviceSerialNumber(orderKey)))
                 {
                     this.logger?.Debug($"Resuming order '{orderKey}' failed... going to list it to resume it later...");
 
