@@ -102,6 +102,8 @@ namespace Jalvefen.Tests
             Assert.DoesNotContain(Client.GetOrders("AKDAT654321"), o => o.Id == "A1001|1");
             Assert.False(Client.TakeOrder("A1001|1", "AKDAT654321").IsOrderTaken);
             Assert.False(Client.TakeOrder("Z9|1", "AKCAT123456").IsOrderTaken);
+            // An order key needs its pos after the separator.
+            Assert.Throws<ArgumentException>(() => Client.TakeOrder("1001", "AKCAT123456"));
 
             // Activated by another workplace: not in this map, refused for its state. The stand-in's
             // folder watch takes its first look a second after connecting.
