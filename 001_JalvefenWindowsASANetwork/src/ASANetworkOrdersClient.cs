@@ -58,7 +58,7 @@ namespace Jalvefen.Windows.ASANetwork
 
         #endregion
 
-        #region Private Members/´\
+        #region Private Members
 
         private readonly Logger logger = LogManager.GetCurrentClassLogger();
 
@@ -262,7 +262,7 @@ namespace Jalvefen.Windows.ASANetwork
 
                     // The custom message replaces the default one in abortOrder. keepOrderMapping
                     // stays false.
-                    this.abortOrder(orderKey, abortMessage: Jalvefen.Windows.ASANetwork.Properties.Resources.OPERATION_ABORTED_MESSAGE);
+                    this.abortOrder(orderKey, abortMessage: Resources.OPERATION_ABORTED_MESSAGE);
                 }
             }
             catch (Exception ex)
@@ -335,7 +335,7 @@ namespace Jalvefen.Windows.ASANetwork
                     {
                         this.logger?.Trace($"Sending finish command to the ASA network...");
 
-                        this.awnOrderClient.FinishOrder(AwnResult.Completed, Jalvefen.Windows.ASANetwork.Properties.Resources.OPERATION_COMPLETED_MESSAGE, reportFile, null);
+                        this.awnOrderClient.FinishOrder(AwnResult.Completed, Resources.OPERATION_COMPLETED_MESSAGE, reportFile, null);
 
                         //remove the map
                         this.ordersDeviceMap.Remove(orderKey);
@@ -363,8 +363,6 @@ namespace Jalvefen.Windows.ASANetwork
             try
             {
                 this.logger?.Debug($"Going to take order '{orderKey}' from the order client.");
-
-                var pos = orderKey.Pos;
 
                 logger?.Trace($"Searching order '{orderKey}' into AxoNet orders client...");
 
@@ -454,8 +452,6 @@ namespace Jalvefen.Windows.ASANetwork
                 try
                 {
                     this.logger?.Info($"Going to take order '{orderKey}' for the device '{konfortSerialNumber}'.");
-
-                    var pos = orderKey.Pos;
 
                     logger?.Trace($"Searching order '{orderKey}' into AxoNet orders client...");
 
@@ -631,7 +627,7 @@ namespace Jalvefen.Windows.ASANetwork
                         this.logger?.Trace($"Sending abort command to the ASA network...");
 
                         //send abort command, only if the selected index in orders client is the same
-                        var message = !string.IsNullOrWhiteSpace(abortMessage) ? abortMessage : Jalvefen.Windows.ASANetwork.Properties.Resources.OPERATION_ABORTED_MESSAGE;
+                        var message = !string.IsNullOrWhiteSpace(abortMessage) ? abortMessage : Resources.OPERATION_ABORTED_MESSAGE;
 
                         this.awnOrderClient.AbortOrder(AwnResult.Interrupted, message, "");
 
@@ -910,7 +906,7 @@ namespace Jalvefen.Windows.ASANetwork
                             throw new InvalidDataException($"Orders-Device map has not the right format!");
                         }
 
-                        // Uses OrderKey's explicit conversion from string, the inverse of the
+                        // Uses OrderKey's implicit conversion from string, the inverse of the
                         // string cast in saveMap.
                         var key = (OrderKey)kvp[0];
                         var deviceSn = kvp[1];
@@ -948,7 +944,7 @@ namespace Jalvefen.Windows.ASANetwork
             {
                 lock (this.ordersDeviceMap)
                 {
-                    // Each entry is written as "key,serial" through OrderKey's explicit string
+                    // Each entry is written as "key,serial" through OrderKey's implicit string
                     // conversion. loadMap depends on this format.
                     var kvpStrings = this.ordersDeviceMap.Select(kvp => string.Join(",", (string)kvp.Key, kvp.Value));
 
@@ -1030,7 +1026,7 @@ namespace Jalvefen.Windows.ASANetwork
                     xslt.InitialContextNode = xdmNode;
 
                     xslt.SetParameter(new QName("COUNTRY"), new XdmAtomicValue(Properties.Settings.Default.ASAReportCountryCode));
-                    xslt.SetParameter(new QName("LANGUAGE"), new XdmAtomicValue(Jalvefen.Windows.ASANetwork.Properties.Settings.Default.ASAReportLanguageCode));
+                    xslt.SetParameter(new QName("LANGUAGE"), new XdmAtomicValue(Properties.Settings.Default.ASAReportLanguageCode));
                     xslt.SetParameter(new QName("CUSTOMER_FIRST_NAME"), new XdmAtomicValue(order.CustomerFirstName));
                     xslt.SetParameter(new QName("CUSTOMER_LAST_NAME"), new XdmAtomicValue(order.CustomerLastName));
                     xslt.SetParameter(new QName("WORKSHOP_NAME"), new XdmAtomicValue(orderReport.WorkshopName));

@@ -17,10 +17,10 @@ namespace Jalvefen.Windows.ASANetwork
         private void History_Load(object sender, EventArgs e)
         {
             string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string metricsPath = appData + @"\AwnDemo1";
+            string historySaveDir = appData + @"\AwnDemo1";
             // The designer leaves ListSaveDir null, so it is set here before the client is
             // activated.
-            awnHistoryClient1.ListSaveDir = metricsPath;
+            awnHistoryClient1.ListSaveDir = historySaveDir;
             awnHistoryClient1.Active = true;
         }
 

@@ -93,23 +93,23 @@ namespace Jalvefen.Windows.ASANetwork
             // DischargeOrder. Reordering these lines changes which handler sees a status reply
             // first.
             var dischargeOrderResponseHandler = new DischargeOrderResponseHandler(null, konfortConnection);
-            dischargeOrderResponseHandler.GetOrders += TakeOrderResponseHandler_GetOrders;
+            dischargeOrderResponseHandler.GetOrders += ResponseHandlers_GetOrders;
             dischargeOrderResponseHandler.DischargeOrder += DischargeOrderResponseHandler_DischargeOrder;
 
             var finishReportResponseHandler = new FinishOrderKonfortResponseHandler(dischargeOrderResponseHandler, konfortConnection);
             finishReportResponseHandler.OrderCompleted += FinishOrderResponseHandler_OrderCompleted;
             finishReportResponseHandler.ReportCleared += FinishOrderResponseHandler_ReportCleared;
-            finishReportResponseHandler.GetOrders += TakeOrderResponseHandler_GetOrders;
+            finishReportResponseHandler.GetOrders += ResponseHandlers_GetOrders;
             
             var orderProcessingResponseHandler = new OrderProcessingResponseHandler(finishReportResponseHandler, konfortConnection);
 
             var takeOrderResponseHandler = new TakeOrderKonfortResponseHandler(orderProcessingResponseHandler, konfortConnection);
-            takeOrderResponseHandler.GetOrders += TakeOrderResponseHandler_GetOrders;
+            takeOrderResponseHandler.GetOrders += ResponseHandlers_GetOrders;
             takeOrderResponseHandler.TakeOrder += TakeOrderResponseHandler_TakeOrder;
 
             // This head of the chain is the entry point used by every poll.
             responseHandlerBase = new GetListKonfortResponseHandler(takeOrderResponseHandler, konfortConnection);            
-            (responseHandlerBase as GetListKonfortResponseHandler).GetOrders += TakeOrderResponseHandler_GetOrders;
+            (responseHandlerBase as GetListKonfortResponseHandler).GetOrders += ResponseHandlers_GetOrders;
 
             // Connection events
             konfortConnection.ConnectionClosed += KonfortConnection_ConnectionClosed;
@@ -130,10 +130,10 @@ namespace Jalvefen.Windows.ASANetwork
             logger?.Debug("Taking write privileges within the connection...");
 
             // Take privileges to the konfort
-            var commandTakeWritePriviles = new KCConnection(Konfort.Contracts.Enums.CONN_ACTION.CONNECT, Konfort.Contracts.Enums.PRM_TYPE.PRM_WRITE);
+            var commandTakeWritePrivileges = new KCConnection(Konfort.Contracts.Enums.CONN_ACTION.CONNECT, Konfort.Contracts.Enums.PRM_TYPE.PRM_WRITE);
             // Write privilege is a precondition for everything else; on failure State becomes
             // ERROR and the serial number, model and firmware stay null.
-            if (!konfortConnection.Send(commandTakeWritePriviles).ResultOk)
+            if (!konfortConnection.Send(commandTakeWritePrivileges).ResultOk)
             {
                 logger?.Error("Cannot take privileges with the current connection.");
                 State = KonfortState.ERROR;
@@ -469,7 +469,7 @@ namespace Jalvefen.Windows.ASANetwork
             }
         }
 
-        private IEnumerable<Konfort.Contracts.RepairOrder> TakeOrderResponseHandler_GetOrders()
+        private IEnumerable<Konfort.Contracts.RepairOrder> ResponseHandlers_GetOrders()
         {
             logger.Debug($"Konfort '{SerialNumber}' is getting orders list.");
             

@@ -32,7 +32,7 @@ namespace Jalvefen.Windows.ASANetwork
         /// <summary>
         /// Lock object for the announcement handler, so announcements are processed one at a time.
         /// </summary>
-        private object lock_obj = DateTime.Now;
+        private readonly object lock_obj = new object();
 
         #endregion Fields
 
@@ -141,13 +141,12 @@ namespace Jalvefen.Windows.ASANetwork
                     // that long.
                     foreach (var address in e.Announcement.Addresses)
                     {
-                        IPAddress konfortAddress = address;
-                        logger?.Debug($"Trying to connect to server address '{konfortAddress}'...");
+                        logger?.Debug($"Trying to connect to server address '{address}'...");
 
                         // Every address is tried on the same fixed port.
                         int port = 50697;
                         IKonfortSerializer konfortSerializer = new KonfortSerializer();
-                        KonfortChannelClientSocket konfortChannelClient = new KonfortChannelClientSocket(ref port, ref konfortAddress, ref konfortSerializer);
+                        KonfortChannelClientSocket konfortChannelClient = new KonfortChannelClientSocket(port, address, konfortSerializer);
 
                         logger?.Debug("Initializing new Konfort Connection with the new channel created...");
                         newKonfortConnection = new KonfortConnection(konfortChannelClient);

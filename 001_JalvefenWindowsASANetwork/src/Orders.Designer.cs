@@ -249,8 +249,8 @@ namespace Jalvefen.Windows.ASANetwork
             this.MainMenuStrip = this.MS_TopMenu;
             this.Name = "Orders";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Orders_FormClosing);
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Orders_FormClosed);
+            this.Load += new System.EventHandler(this.Orders_Load);
             ((System.ComponentModel.ISupportInitialize)(this.awnOrderClient)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.awnOrderDisplayAdapter)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.DG_Orders)).EndInit();

@@ -73,7 +73,7 @@ namespace Jalvefen.Windows.ASANetwork
             this.timerUpdateASADLOC.SynchronizingObject = this;
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void Orders_Load(object sender, EventArgs e)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace Jalvefen.Windows.ASANetwork
             }
         }
 
-        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        private void Orders_FormClosed(object sender, FormClosedEventArgs e)
         {
             this.logger?.Info("");
         }
@@ -179,7 +179,7 @@ namespace Jalvefen.Windows.ASANetwork
             }
         }
 
-        private void changeCountryDropDownItem_CLick(object sender, EventArgs e)
+        private void changeCountryDropDownItem_Click(object sender, EventArgs e)
         {
             var senderItem = (ToolStripMenuItem)sender;
             ASALocalizationHelper.SetASAReportCountry((RegionInfo)senderItem.Tag);
@@ -299,7 +299,7 @@ namespace Jalvefen.Windows.ASANetwork
         {
             using (var dlg = new CountrySelection())
             {
-                // Cancelling closes the main form, and Form1_Load stops after this returns.
+                // Cancelling closes the main form, and Orders_Load stops after this returns.
                 if (dlg.ShowDialog() == DialogResult.Cancel)
                 {
                     this.Close();
@@ -771,7 +771,7 @@ namespace Jalvefen.Windows.ASANetwork
             this.tSMI_ChangeCountry.DropDownItems.Clear();
             foreach (var country in ASALocalizationHelper.AvailableASAReportCountries)
             {
-                this.tSMI_ChangeCountry.DropDownItems.Add(new ToolStripMenuItem(country.DisplayName, null, this.changeCountryDropDownItem_CLick) { Tag = country, Checked = country == ASALocalizationHelper.SelectedASAReportRegionInfo });
+                this.tSMI_ChangeCountry.DropDownItems.Add(new ToolStripMenuItem(country.DisplayName, null, this.changeCountryDropDownItem_Click) { Tag = country, Checked = country == ASALocalizationHelper.SelectedASAReportRegionInfo });
             }
         }
 

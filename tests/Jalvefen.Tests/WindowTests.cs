@@ -86,7 +86,7 @@ namespace Jalvefen.Tests
                 Assert.Equal("DE", ((RegionInfo)countries.Single(i => i.Checked).Tag).Name);
                 Assert.Equal("de-DE", ((CultureInfo)languages.Single(i => i.Checked).Tag).Name);
 
-                Call(window, "changeCountryDropDownItem_CLick", countries.Single(i => ((RegionInfo)i.Tag).Name == "IT"), EventArgs.Empty);
+                Call(window, "changeCountryDropDownItem_Click", countries.Single(i => ((RegionInfo)i.Tag).Name == "IT"), EventArgs.Empty);
                 Call(window, "changeASALanguageDropDownItem_Click", languages.Single(i => ((CultureInfo)i.Tag).Name == "pl-PL"), EventArgs.Empty);
                 Assert.Equal("IT", ((RegionInfo)countries.Single(i => i.Checked).Tag).Name);
                 Assert.Equal("pl-PL", ((CultureInfo)languages.Single(i => i.Checked).Tag).Name);

@@ -7,6 +7,6 @@ namespace Jalvefen.Windows.ASANetwork.Exceptions
         /// <summary>
         /// The invalid value is included in the message to help with diagnosis.
         /// </summary>
-        public InvalidSerialNumberException(string invalidSeriaNumber) : base($"Serial number '{invalidSeriaNumber}' is not valid!") { }
+        public InvalidSerialNumberException(string invalidSerialNumber) : base($"Serial number '{invalidSerialNumber}' is not valid!") { }
     }
 }
