@@ -106,14 +106,14 @@ namespace Jalvefen.Windows.Konfort.ChannelTPipe
 
         private void M_NamedPipe_MessageReceived(object sender, RemoteMessageReceivedEventArgs args)
         {
-            List<byte> sicsPayload = new List<byte>();
+            List<byte> rawData = new List<byte>();
 
             List<byte> listContent = new List<byte>((System.Text.Encoding.GetEncoding(28591).GetBytes(args.Content)));
             // The deserializer may update m_IdConn through the ref argument, so the id used by
             // later sends can come from incoming messages.
             KonfortCommand cmd = this.m_Serializer.deserialize( listContent, 
                                                                 ref this.m_IdConn, 
-                                                                ref sicsPayload                    // ignored by custom serializer
+                                                                ref rawData                    // ignored by custom serializer
                                                               );
             
             // Every incoming message is passed on as a reply, whether or not a command was sent.

@@ -92,14 +92,14 @@ namespace Jalvefen.Windows.Konfort.ChannelTPipe
         private void M_NamedPipe_MessageReceived(object sender, RemoteMessageReceivedEventArgs args)
         {
             // Do your remote call logic in this method
-            List<byte> sicsPayload = new List<byte>();
+            List<byte> rawData = new List<byte>();
 
             List<byte> listContent = new List<byte>((System.Text.Encoding.GetEncoding(28591).GetBytes(args.Content)));
             // m_IdConn is passed by ref and may be replaced by the id carried in the message,
             // which later sends then reuse.
             KonfortCommand cmd = this.m_Serializer.deserialize(listContent, 
                                                                 ref this.m_IdConn, 
-                                                                ref sicsPayload                    // ignored by custom serializer
+                                                                ref rawData                    // ignored by custom serializer
                                                               );
             
             OnReplyReceived(this, cmd, cmd.AbstractCommand);     

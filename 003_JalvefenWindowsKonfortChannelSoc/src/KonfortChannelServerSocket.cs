@@ -230,25 +230,25 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
             // in risposta all'ort pulling passa qua (inviare i file)
             if (aCommand.AbstractCommand == ReplyKCRappFileDownload.ABSTRACTCOMMAND)
             {
-                var rtrRappFileDwnLoad = aCommand as ReplyKCRappFileDownload;
+                var rappFileDownloadReply = aCommand as ReplyKCRappFileDownload;
                 // The whole file is serialized again for each block request, and the block is
                 // picked by the BlockID the client asked for.
-                var blocks = ChannelUtils.SplitList(new List<byte>(((aCommand as ReplyKCRappFileDownload).File.Serialize())), ChannelUtils.MAXBLOCKSIZE).ToList();
+                var blocks = ChannelUtils.SplitList(new List<byte>(rappFileDownloadReply.File.Serialize()), ChannelUtils.MAXBLOCKSIZE).ToList();
                 if (blocks.Last().Count == ChannelUtils.MAXBLOCKSIZE)
                 {
                     blocks.Add(new List<byte>());
                 }
 
                 // A BlockID past the last block gets a reply with result 1, with no data.
-                if (rtrRappFileDwnLoad.BlockID >= blocks.Count)
+                if (rappFileDownloadReply.BlockID >= blocks.Count)
                 {
-                    SendCore(new ReplyKCRappFileDownload(1, null, rtrRappFileDwnLoad.FileID), null);
+                    SendCore(new ReplyKCRappFileDownload(1, null, rappFileDownloadReply.FileID), null);
                     return;
                 }
 
-                var rtrRtrRappFileDwnLoad = new ReplyKCRappFileDownload(0, null, rtrRappFileDwnLoad.FileID);
-                rtrRtrRappFileDwnLoad.BlockID = rtrRappFileDwnLoad.BlockID;
-                SendCore(rtrRtrRappFileDwnLoad, blocks[(int)rtrRtrRappFileDwnLoad.BlockID]);
+                var blockReply = new ReplyKCRappFileDownload(0, null, rappFileDownloadReply.FileID);
+                blockReply.BlockID = rappFileDownloadReply.BlockID;
+                SendCore(blockReply, blocks[(int)blockReply.BlockID]);
                 return;
             }
 

@@ -21,8 +21,7 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
 
         protected override List<byte> GetPars(KonfortCommand aCommand, byte idConn)
         {
-            List<byte> ret = new List<byte>();
-            return ret;
+            return new List<byte>();
         }
 
         public override KonfortCommand DeSerializeCommand(List<byte> serialized, ref byte idConn, ref List<byte> rawData)

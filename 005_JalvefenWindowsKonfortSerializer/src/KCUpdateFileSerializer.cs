@@ -78,9 +78,7 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
                 rawData.AddRange(pars.GetRange(7, blockLength));
 
             // The command object never carries the block data; only rawData does.
-            KCUpdateFile kCUpdateFile = new KCUpdateFile(null, (WFILE_UPDATE_ID)fileId) { BlockID = blockId };
-
-            return kCUpdateFile;
+            return new KCUpdateFile(null, (WFILE_UPDATE_ID)fileId) { BlockID = blockId };
         }
     }
 }

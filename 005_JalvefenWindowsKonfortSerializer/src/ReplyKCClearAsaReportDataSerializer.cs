@@ -31,11 +31,11 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
                 return null;
             }
 
-            var Pars = ExtractPars(serialized);
+            var pars = ExtractPars(serialized);
 
             // The result byte is taken as is; no other parameter is read, so extra bytes are
             // ignored.
-            byte ret = Pars[0];
+            byte ret = pars[0];
 
             return new ReplyKCClearAsaReportData(ret);
         }

@@ -26,9 +26,9 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
                 return null;
             }
 
-            var Pars = ExtractPars(serialized);
+            var pars = ExtractPars(serialized);
 
-            byte ret = Pars[0];
+            byte ret = pars[0];
             // On a nonzero result the device sends no connection id, so the caller's idConn is
             // passed through unchanged.
             if (ret != 0)
@@ -37,7 +37,7 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
             }
             // Only a zero result replaces the caller's connection id with the one assigned by the
             // device, through the ref parameter.
-            idConn = Pars[1];//override! output param
+            idConn = pars[1];//override! output param
 
             return new ReplyKCConnection(ret, idConn);
         }

@@ -38,24 +38,24 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
                 return null;
             }
 
-            var Pars = ExtractPars(serialized);
+            var pars = ExtractPars(serialized);
 
-            byte ret = Pars[0];
+            byte ret = pars[0];
             if (ret != 0)
             {
                 // Errors carry no request type or order id, so defaults are filled in.
                 return new ReplyKCGetStatus(ret, KonfortRequestType.None, "");
             }
 
-            byte requestType = Pars[1];
+            byte requestType = pars[1];
 
             String idOrder = null;
             // The order id is optional; with only result and request type it stays null, unlike
             // the empty string used on error.
-            if (Pars.Count > 2)
+            if (pars.Count > 2)
             {
                 // The final terminator byte is left out of the UTF-16 order id.
-                var orderIDArray = Pars.GetRange(2, Pars.Count - 3);
+                var orderIDArray = pars.GetRange(2, pars.Count - 3);
                 idOrder = Encoding.Unicode.GetString(orderIDArray.ToArray());
             }
 

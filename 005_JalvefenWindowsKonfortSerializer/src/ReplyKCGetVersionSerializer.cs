@@ -56,9 +56,9 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
                 return null;
             }
 
-            var Pars = ExtractPars(serialized);
+            var pars = ExtractPars(serialized);
 
-            byte ret = Pars[0];
+            byte ret = pars[0];
             if (ret != 0)
             {
                 // On error the version is zero and the name is filled with fixed placeholder
@@ -68,16 +68,14 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
 
             // Layout after the result byte: major, minor and debug as LSB/MSB pairs in bytes 1 to
             // 6, then names in bytes 7 to 9.
-            UInt16 major = getUS(Pars[1], Pars[2]);
-            UInt16 minor = getUS(Pars[3], Pars[4]);
-            UInt16 debug = getUS(Pars[5], Pars[6]);
-            char name0 = (char)Pars[7];
-            char name1 = (char)Pars[8];
-            char name2 = (char)Pars[9];
+            UInt16 major = getUS(pars[1], pars[2]);
+            UInt16 minor = getUS(pars[3], pars[4]);
+            UInt16 debug = getUS(pars[5], pars[6]);
+            char name0 = (char)pars[7];
+            char name1 = (char)pars[8];
+            char name2 = (char)pars[9];
 
-            ReplyKCGetVersion repl = new ReplyKCGetVersion(ret, major, minor, debug, name0, name1, name2);
-
-            return repl;
+            return new ReplyKCGetVersion(ret, major, minor, debug, name0, name1, name2);
         }
     }
 }

@@ -29,10 +29,10 @@ namespace Jalvefen.Windows.Konfort.Serializer.Command
                 return null;
             }
 
-            var Pars = ExtractPars(serialized);
+            var pars = ExtractPars(serialized);
 
             // Any bytes after the result are ignored.
-            return new ReplyKCWAlarm(Pars[0]);
+            return new ReplyKCWAlarm(pars[0]);
         }
     }
 }

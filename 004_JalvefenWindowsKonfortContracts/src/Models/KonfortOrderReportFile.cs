@@ -36,7 +36,7 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
 
         #endregion
 
-        #region Reference Kxx
+        #region IKonfortReadFile
 
         /// <summary>
         /// The same id for every instance, whatever the content.

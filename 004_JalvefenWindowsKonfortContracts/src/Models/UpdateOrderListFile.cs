@@ -156,7 +156,6 @@ namespace Jalvefen.Windows.Konfort.Contracts.Models
                 sb.Append($"{order.Plate}\n");
                 sb.Append($"{order.Id}\n");
             }
-            sb.ToString();
             List<byte> farray = new List<byte>(Encoding.Unicode.GetBytes(sb.ToString()));
             // The numeric request type is written as ASCII digits ahead of the UTF-16 text. For
             // example, 1 gives the single byte 0x31.
