@@ -3,7 +3,7 @@ using Jalvefen.Windows.ASANetwork.Interfaces;
 using Jalvefen.Windows.Konfort.Contracts;
 using Jalvefen.Windows.Konfort.Contracts.Enums;
 
-namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
+namespace Jalvefen.Windows.ASANetwork.KonfortResponseHandlers
 {
     /// <summary>
     /// The station gives its order up: the order is discharged and the station gets a fresh order

@@ -8,7 +8,7 @@ using Jalvefen.Windows.ASANetwork.Delegates;
 using Jalvefen.Windows.ASANetwork.Enums;
 using Jalvefen.Windows.ASANetwork.Exceptions;
 using Jalvefen.Windows.ASANetwork.Interfaces;
-using Jalvefen.Windows.ASANetwork.KonfortResponseHanlders;
+using Jalvefen.Windows.ASANetwork.KonfortResponseHandlers;
 using Jalvefen.Windows.ASANetwork.Models;
 using Jalvefen.Windows.ASANetwork.Properties;
 using Jalvefen.Windows.Konfort.Contracts;

@@ -5,7 +5,7 @@ using Jalvefen.Windows.ASANetwork.Models;
 using Jalvefen.Windows.Konfort.Contracts;
 using Jalvefen.Windows.Konfort.Contracts.Enums;
 
-namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
+namespace Jalvefen.Windows.ASANetwork.KonfortResponseHandlers
 {
     /// <summary>
     /// The station wants to take an order: the order is taken for it and the station learns the

@@ -6,7 +6,7 @@ using Jalvefen.Windows.Konfort.Contracts;
 using Jalvefen.Windows.Konfort.Contracts.Enums;
 using Jalvefen.Windows.Konfort.Contracts.Models;
 
-namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
+namespace Jalvefen.Windows.ASANetwork.KonfortResponseHandlers
 {
     /// <summary>
     /// One link in a chain of handlers for device replies. Each link may deal with the reply itself

@@ -4,7 +4,7 @@ using Jalvefen.Windows.Konfort.Contracts;
 using Jalvefen.Windows.Konfort.Contracts.Enums;
 using Jalvefen.Windows.Konfort.Contracts.Models;
 
-namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
+namespace Jalvefen.Windows.ASANetwork.KonfortResponseHandlers
 {
     /// <summary>
     /// The station has completed its order: its report is downloaded and handed on, then cleared

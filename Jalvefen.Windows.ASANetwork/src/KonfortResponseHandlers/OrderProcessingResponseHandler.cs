@@ -2,7 +2,7 @@ using Jalvefen.Windows.ASANetwork.Interfaces;
 using Jalvefen.Windows.Konfort.Contracts;
 using Jalvefen.Windows.Konfort.Contracts.Enums;
 
-namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
+namespace Jalvefen.Windows.ASANetwork.KonfortResponseHandlers
 {
     /// <summary>
     /// The station is working on its order: there is nothing to send.

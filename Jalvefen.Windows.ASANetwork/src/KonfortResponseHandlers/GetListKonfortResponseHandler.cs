@@ -3,7 +3,7 @@ using Jalvefen.Windows.ASANetwork.Interfaces;
 using Jalvefen.Windows.Konfort.Contracts;
 using Jalvefen.Windows.Konfort.Contracts.Enums;
 
-namespace Jalvefen.Windows.ASANetwork.KonfortResponseHanlders
+namespace Jalvefen.Windows.ASANetwork.KonfortResponseHandlers
 {
     /// <summary>
     /// The station asks for the order list: the orders it may take are sent to it.
