@@ -94,9 +94,8 @@ namespace Jalvefen.Windows.Konfort.ChannelSocket {
         private List<byte> SendReceive(List<byte> rawCommand) {
             var receiveBuffer = new List<byte>();
             try {
-                Int32 bytesSent;
                 ChannelUtils.PrintDebug("Client Sending", rawCommand.ToArray(), rawCommand.Count);
-                bytesSent = m_client.Send(rawCommand.ToArray(), 0, rawCommand.Count, SocketFlags.None);
+                m_client.Send(rawCommand.ToArray(), 0, rawCommand.Count, SocketFlags.None);
             }
             catch (Exception ex) {
                 OnChannelErrorConnection(this, "Send failed: " + ex.Message);
