@@ -3,7 +3,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using Tmds.MDns;
 using Jalvefen.Windows.Konfort.ChannelSocket;
 using Jalvefen.Windows.Konfort.Contracts;
